@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FuelItem : Item
+{
+    public float amount;
+
+    public override void Collect()
+    {
+        base.Collect();
+    }
+}
