@@ -57,7 +57,7 @@ public class Ads : MonoBehaviour {
 
             // Consent is passed to Tenjin before Connect, so the opt-in or opt-out is already in
             // place when the session is sent.
-            if (Var.telbetorGdprOptIn) {
+            if (Var.ketchappGdprOptIn) {
                 instance.OptIn ();
             } else {
                 instance.OptOut ();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Rennotra.Math;
-using UnityEmbeddedSound;
 
 public class BossScreenShip : MonoBehaviour 
 {

@@ -8,7 +8,7 @@ using UnityEngine;
 using System;
 
 public enum ChallengeType {
-    TotalFlips, CoinsTotal, CoinsOnTrack, CoinsFromFlips, DoubleFlips, TripleFlips, Jumps, RampJumps, WaveJumps, OvertakeOpponents, BumpOpponents, CollectXLuckyFinds, GetCrownsXTimes, Wins, ReachFinishXTimes, CrashOutXTimes, GetXSecondCurrencyDaily, PlayDaysInARow, WinXTimesInARow
+    TotalFlips, CoinsTotal, CoinsOnTrack, CoinsFromFlips, DoubleFlips, TripleFlips, Jumps, RampJumps, WaveJumps, OvertakeOpponents, BumpOpponents, CollectXLuckyFinds, GetCrownsXTimes, Wins, ReachFinishXTimes, CrashOutXTimes, GetXSecondCurrencyDaily, PlayDaysInARow, WinXTimesInARow, Facebook, Twitter, Instagram
 }
 
 public class Challenges : MonoBehaviour

@@ -31,7 +31,7 @@ public class DebugMenu : MonoBehaviour {
 
 	public void DecreaseBossLevel() {
 		The.gameUI.ClickFeedback();
-		Var.DecreaseBossLevel(save : true);
+		Var.DecreaseBossLevel(1, decreaseMaxReached : true);
 		Refresh();
 	}
 

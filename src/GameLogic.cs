@@ -471,7 +471,7 @@ public class GameLogic : MonoBehaviour
     }
 
     #region Facebook, Twitter and Instagram
-    public void UseSocial(string webLink, string appLink, bool hasApp, Action<bool> callback)
+    public void UseSocial(string webLink, string appLink, bool hasApp, Action<bool> callback = null)
     {
         if (coinsCollected)
         {
@@ -499,7 +499,7 @@ public class GameLogic : MonoBehaviour
                 Var.SaveSocialFollow(webLink);
             }
 
-            callback.Invoke(launchedApp);
+            callback?.Invoke(launchedApp);
             launchedApp = false;
         });
     }
@@ -550,7 +550,7 @@ public class GameLogic : MonoBehaviour
         return null;
     }
 
-    public void BuySkin(ShipSkin targetSkin, bool boughtForGems)
+    public void BuySkin(ShipSkin targetSkin, bool boughtForGems = true)
     {
         if (Var.tutorialCompleted && targetSkin != null)
         {

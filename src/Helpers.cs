@@ -3,7 +3,6 @@ using System.Linq;
 using System;
 using System.IO;
 
-using RoboRyanTron.SearchableEnum;
 
 using Rennotra.Math;
 

@@ -1,15 +1,11 @@
-using Challenges;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
-using CloudOnce;
 using Rennotra.Math;
 using Heyzap;
-using Leaderboards;
 using Localization;
-using Main;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.SocialPlatforms.GameCenter;
 

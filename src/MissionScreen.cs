@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using UnityEngine.Analytics;
 using System;
 using Rennotra.Math;
-using Usables;
 
 public class MissionScreen : MenuScreen
 {
@@ -87,7 +86,7 @@ public class MissionScreen : MenuScreen
 
     public void SetMissions(bool save = true)
     {
-        Challenges.Challenges.ResetChallenges();
+        Challenges.ResetChallenges();
 
         if (Var.missionsSeen < The.gameLogic.easyMissions.Length)
         {
@@ -239,7 +238,7 @@ public class MissionScreen : MenuScreen
 
         foreach (MissionObjectUI m in missions)
         {
-            if (System.Math.Min(m.challangeCompleteValue, Challenges.Challenges.GetProgress(m.challenge)) > m.challangeOldValue)
+            if (System.Math.Min(m.challangeCompleteValue, Challenges.GetProgress(m.challenge)) > m.challangeOldValue)
             {
                 valuesChanged = true;
             }

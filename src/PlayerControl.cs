@@ -240,7 +240,7 @@ public class PlayerControl : Pawn
                 {
                     distance++;
                     Var.totalDistance += 10f;
-                    The.gameUI.AddDistance(distance * 10f);
+                    The.gameUI.AddDistance((float)distance * 10f);
                 }
 
                 if (inAir)

@@ -464,7 +464,7 @@
          ((float)args.purchasedProduct.metadata.localizedPrice),
          args.purchasedProduct.definition.id);
  
-       if(MenuScreen.activeScreen == MenuScreen.GetByName("DuckyPopup"))
+       if(MenuScreen.activeScreen == MenuScreen.GetByName("SpecialBoatPopup"))
        {
          The.gameUI.specialBoatPopup.CompletePurchase();
        }
@@ -495,7 +495,7 @@
            try
            {
              StartCoroutine(The.gameUI.CoinFlyEffect(currencyOrigin.position,
-               The.gameUI.secondaryCurrencyText.transform));
+               The.gameUI.secondaryCurrencyText.transform, false));
  
              LeanTween.delayedCall(0.8f, delegate ()
              {
@@ -550,7 +550,7 @@
          if (currencyOrigin)
          {
            StartCoroutine(The.gameUI.CoinFlyEffect(currencyOrigin.position,
-             The.gameUI.primaryCurrencyText.transform));
+             The.gameUI.primaryCurrencyText.transform, false));
  
            LeanTween.delayedCall(0.8f, delegate ()
            {

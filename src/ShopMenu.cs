@@ -441,7 +441,7 @@ public class ShopMenu : MenuScreen
         shipCountText.text = countControll + "/" + totalCount;
 
         useButton.Refresh();
-        if (useButton.type == UseSkinButton.UseButtonType.InUse)
+        if (useButton.type == UseSkinButtonType.Play)
         {
             tryButton.gameObject.SetActive(false);
         }

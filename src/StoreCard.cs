@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using MoreMountains.NiceVibrations;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -330,7 +329,7 @@ public class StoreCard : MonoBehaviour
 
             if (data.skin.powers != null && data.skin.powers.Count > 0)
             {
-                if (data.skin.powers[0].type != PowerType.None)
+                if (data.skin.powers[0].type != BoatPower.Type.None)
                 {
                     powerDescription.gameObject.SetActive(true);
                     powerDescription.SetPower(data.skin.powers[0]);

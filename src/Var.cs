@@ -24,7 +24,7 @@ public class Var
     public static int interstitialCount = 0;
     public static float trackWidth = 14;
     public static bool lastRaceWasLost;
-    public static double levelCompleteDistance;
+    public static float levelCompleteDistance;
     public static float levelDistanceStart;
 
     #endregion
@@ -57,7 +57,7 @@ public class Var
     #region Flags
     public static bool tutorialCompleted = false;
     public static bool firstRunEver = true;
-    public static bool telbetorGdprOptIn = false;
+    public static bool ketchappGdprOptIn = false;
     public static bool needsSpecialBoatPopup = false;
     public static bool needsRateUsPopup = false;
     public static bool rateUsPopUpShown = false;
@@ -104,8 +104,8 @@ public class Var
     #endregion
 
     #region Social Squares
-    public static int telbetorSquareWaitTime = 6;
-    public static int telbetorSquareWaits = 0;
+    public static int ketchappSquareWaitTime = 6;
+    public static int ketchappSquareWaits = 0;
     #endregion
 
     public static int secondCurrencyRecievedDaily = 0;

@@ -90,11 +90,11 @@ namespace Localization
             }
         }
 
-        public string GetLocalizedValue(string key, string[] vars = null)
+        public string GetLocalizedValue(string key, params string[] vars)
         {
             if (!enableLocalization) return "Localization disabled";
 
-            if (vars == null)
+            if (vars == null || vars.Length == 0)
             {
                 // Without values the stored text is returned unformatted, after logging keys that
                 // have no translation.

@@ -1,0 +1,403 @@
+// Builds the game's "Game" scene in code, as the editor's saved scene would hold it: the components
+// the game looks up, the menus under GuiControl by their names, prefabs under an inactive "Prefabs"
+// root and the plainest data assets. Art is absent: meshes, sprites and clips are blank. Null
+// references to engine objects are filled with fresh child objects; serializable fields start
+// non-null. Objects are created in the order the game's code needs (its Script Execution Order).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Localization;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class GameScene
+{
+    public const int WaterLayer = 4, GroundLayer = 8, TrackLayer = 10;
+    static Transform prefabs;
+    static readonly List<UnityEngine.Object> assets = new List<UnityEngine.Object>();
+
+    /// <summary>An object, or a prefab or asset, of that type and name (for the host's commands).</summary>
+    public static UnityEngine.Object FindNamed(string name, Type type)
+    {
+        foreach (var o in UnityEngine.Object.FindObjectsOfType(type)) if (o.name == name) return o;
+        foreach (var o in assets) if (type.IsInstanceOfType(o) && o.name == name) return o;
+        if (prefabs != null)
+            foreach (Transform t in prefabs)
+            {
+                if (t.name != name) continue;
+                if (type == typeof(GameObject)) return t.gameObject;
+                var c = t.GetComponent(type);
+                if (c != null) return c;
+            }
+        return null;
+    }
+
+    public static void Build()
+    {
+        assets.Clear();
+        var build = new List<GameObject>();
+        prefabs = Obj("Prefabs", null, false).transform;
+
+        // Data and prefabs first: the scene's components point at them.
+        var data = Data();
+
+        GameObject logic = Root("GameLogic", build);
+        var gameLogic = Add<GameLogic>(logic);
+        gameLogic.waterLayer = 1 << WaterLayer;
+        gameLogic.groundLayers = (1 << WaterLayer) | (1 << GroundLayer);
+        gameLogic.solidLayers = (1 << WaterLayer) | (1 << GroundLayer) | (1 << TrackLayer);
+        gameLogic.perfectBoostValues = new[] { 1f, 1.5f, 2f };
+        gameLogic.placeBonuses = new[] { 100f, 50f, 25f, 10f, 5f };
+        gameLogic.shipSkins = data.skins;
+        gameLogic.twitterSkin = data.skins.First(s => s.challengeType == ChallengeType.Twitter);
+        gameLogic.instagramSkin = data.skins.First(s => s.challengeType == ChallengeType.Instagram);
+        gameLogic.facebookSkin = data.skins.First(s => s.challengeType == ChallengeType.Facebook);
+        gameLogic.easyMissions = data.easy; gameLogic.mediumMissions = data.medium; gameLogic.hardMissions = data.hard;
+        gameLogic.gemOffers = data.offers;
+        gameLogic.bosses = data.bosses;
+
+        var resources = Add<ResourceManager>(Root("ResourceManager", build));
+        resources.prefabs = data.prefabs;
+
+        var localization = Add<LocalizationManager>(Root("LocalizationManager", build));
+        localization.enableLocalization = true;
+
+        Add<Sound>(Root("Sound", build));
+
+        var backgroundObject = Root("Background", build);
+        var background = Add<Background>(backgroundObject);
+
+        Add<Sunlight>(Root("Sunlight", build));
+
+        GameObject cameraObject = Root("Main Camera", build);
+        cameraObject.tag = "MainCamera";
+        cameraObject.transform.position = new Vector3(0f, 8f, -12f);
+        Add<Camera>(cameraObject);
+        Add<GameCamera>(cameraObject);
+
+        GameObject worldObject = Root("World", build);
+        var world = Add<World>(worldObject);
+        world.normalLevels = data.normalLevels;
+        world.highWallLevels = data.normalLevels;
+        world.bonusLevels = data.bonusLevels;
+        world.flatPiece = data.flat;
+        world.finishlinePiece = data.finish;
+        world.simpleJump = data.jump;
+        world.objectAppearCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        world.ambientSound.source = world.ambientSound.gameObject.AddComponent<AudioSource>();
+
+        var racing = Add<RacingControl>(Root("RacingControl", build));
+        racing.racerCount = 4;
+        racing.lastSpawnFormFinish = 6;
+
+        GameObject playerObject = Instantiate(data.prefabs.player.gameObject, null);
+        playerObject.name = "Player";
+        playerObject.SetActive(false);
+        build.Add(playerObject);
+
+        var tutorial = Add<Tutorial>(Root("Tutorial", build));
+        tutorial.tutorialPieceLeft = data.flat; tutorial.tutorialPieceRight = data.flat;
+        tutorial.tutorialCoinsL = data.coins; tutorial.tutorialCoinsR = data.coins;
+        tutorial.tutorialJump = data.jump; tutorial.tutorialJump2 = data.jump;
+        tutorial.tutorialRamps = data.jump; tutorial.tutorialObstacle = data.flat;
+
+        Add<OfflineBonus>(Root("OfflineBonus", build));
+        Add<Challenges>(Root("Challenges", build));
+        Add<Purchaser>(Root("Purchaser", build));
+
+        GameObject ui = Root("GuiControl", build);
+        Add<Canvas>(ui);
+        Menus(ui.transform);
+        var gui = Add<GuiControl>(ui);
+
+        Add<SecretMenu>(Root("SecretMenu", build));
+        Add<AnalyticsInit>(Root("AnalyticsInit", build));
+        Add<KetchappPromotionController>(Root("KetchappPromotionController", build));
+        Add<Rennotra.Console>(Root("Console", build));
+        GameObject events = Root("EventSystem", build);
+        Add<EventSystem>(events);
+        Add<StandaloneInputModuleV2>(events);
+
+        foreach (GameObject go in build) go.SetActive(true);
+    }
+
+    /// <summary>The menus, children of GuiControl under the names the game looks up.</summary>
+    static void Menus(Transform parent)
+    {
+        Menu<MainMenu>(parent, "MainScreen");
+        Menu<InGameScreen>(parent, "InGame");
+        Menu<GameOverScreen>(parent, "GameOver");
+        Menu<StoreScreen>(parent, "Store");
+        Menu<ShopMenu>(parent, "Shop");
+        var missions = Menu<MissionScreen>(parent, "MissionScreen");
+        Menu<OptionsMenu>(parent, "Options");
+        Menu<RewardScreen>(parent, "RewardScreen");
+        Menu<MenuScreen>(parent, "ChallengeCompletePopup");
+        Menu<DuckyPopup>(parent, "SpecialBoatPopup");
+        Menu<OfferPopup>(parent, "OfferPopup");
+        Menu<BossRaceScreen>(parent, "BossRaceScreen");
+        Menu<RateUs>(parent, "RateUs");
+        Menu<MenuScreen>(parent, "OfflineCoins");
+        Menu<MenuScreen>(parent, "IntegrationLoading");
+        Menu<MenuScreen>(parent, "ErrorPopup");
+        Menu<MenuScreen>(parent, "ExitPopup");
+    }
+
+    static T Menu<T>(Transform parent, string name) where T : MenuScreen
+    {
+        GameObject go = Obj(name, parent, true);
+        Add<CanvasGroup>(go);
+        Add<Animator>(go);
+        return Add<T>(go);
+    }
+
+    // ---------------------------------------------------------------- data and prefabs
+
+    class SceneData
+    {
+        public ResourceManager.Prefabs prefabs = new ResourceManager.Prefabs();
+        public TrackPiece flat, finish, jump, coins, environment;
+        public LevelData[] normalLevels, bonusLevels;
+        public ShipSkin[] skins;
+        public MissionData[] easy, medium, hard;
+        public OfferData[] offers;
+        public BossData[] bosses;
+    }
+
+    static SceneData Data()
+    {
+        var d = new SceneData();
+        d.prefabs.coin = Currency("Coin", CurrencyType.Primary);
+        d.prefabs.gem = Currency("Gem", CurrencyType.Secondary);
+        d.flat = Piece("WaterPiece_Flat", TrackPiece.pieceType.Obstacle);
+        d.coins = Piece("WaterPiece_Coins", TrackPiece.pieceType.Obstacle);
+        d.jump = Piece("WaterPiece_Jump", TrackPiece.pieceType.Jump);
+        d.finish = Piece("WaterPiece_Finishline", TrackPiece.pieceType.Finishline);
+        d.environment = Piece("Environment", TrackPiece.pieceType.Obstacle);
+        d.environment.usageType = TrackPiece.UsageType.Environment;
+        d.environment.isWater = false;
+        d.environment.gameObject.layer = TrackLayer;
+
+        d.skins = new[]
+        {
+            Skin("Jetski4", "Jetski", 0, ChallengeType.TotalFlips, value: 1000),
+            Skin("Speedboat", "Speedboat", 200, ChallengeType.TotalFlips, value: 1000),
+            Skin("Ducky", "Ducky", 300, ChallengeType.TotalFlips, BoatPower.Type.MoreLuckyFind, 1000),
+            Skin("Raft", "Raft", 500, ChallengeType.RampJumps, value: 1),
+            Skin("Tug", "Tug", 500, ChallengeType.PlayDaysInARow, value: 2),
+            Skin("TwitterBoat", "Twitter boat", 0, ChallengeType.Twitter),
+            Skin("InstagramBoat", "Instagram boat", 0, ChallengeType.Instagram),
+            Skin("FacebookBoat", "Facebook boat", 0, ChallengeType.Facebook),
+        };
+
+        LevelData level = Level("Level1", LevelData.Type.Normal, d);
+        LevelData bonus = Level("Bonus1", LevelData.Type.Normal, d);
+        d.normalLevels = new[] { level, Level("Level2", LevelData.Type.Normal, d) };
+        d.bonusLevels = new[] { bonus };
+
+        var player = Prefab("Player");
+        d.prefabs.player = PawnBody<PlayerControl>(player);
+        d.prefabs.bot = PawnBody<BotBoat>(Prefab("BotBoat"));
+        d.prefabs.boss = PawnBody<Boss>(Prefab("Boss"));
+
+        d.easy = new[] { Mission("Easy_Flips", ChallengeType.TotalFlips, 3, 5) };
+        d.medium = new[] { Mission("Medium_Finish", ChallengeType.ReachFinishXTimes, 2, 10) };
+        d.hard = new[] { Mission("Hard_Win", ChallengeType.Wins, 5, 20) };
+        d.offers = new[] { Offer("Gems100", 100), Offer("Gems500", 500) };
+
+        var boss = Asset<BossData>("Boss1");
+        boss.level = Level("BossLevel", LevelData.Type.Boss, d);
+        boss.skin = d.skins[1];
+        boss.aiPattern = new BossData.AiPatternSegment[0];
+        boss.extraPatterns = new BossData.AiPatternSegment[0];
+        boss.extraTrackPieces = new TrackPiece[0];
+        d.bosses = new[] { boss };
+        return d;
+    }
+
+    static LevelData Level(string name, LevelData.Type type, SceneData d)
+    {
+        var level = Asset<LevelData>(name);
+        level.type = type;
+        level.environment = d.environment;
+        level.levelTrackPieces = new[] { d.flat, d.coins, d.jump };
+        level.length = 20;
+        level.clouds = new Cloud[0];
+        level.regularRacers = d.skins.Take(3).ToArray();
+        level.obstacles = new LevelData.ObstacleDataList();
+        return level;
+    }
+
+    static MissionData Mission(string name, ChallengeType type, float value, int reward)
+    {
+        var m = Asset<MissionData>(name);
+        m.misionType = type; m.challangeCompleteValue = value; m.reward = reward;
+        return m;
+    }
+
+    static OfferData Offer(string name, int gems)
+    {
+        var o = Asset<OfferData>(name);
+        o.gems = gems; o.purchaseIdAndroid = "android_" + name.ToLowerInvariant(); o.purchaseIdIos = "ios_" + name.ToLowerInvariant();
+        o.consumable = true;
+        return o;
+    }
+
+    static T Asset<T>(string name) where T : ScriptableObject
+    {
+        var a = ScriptableObject.CreateInstance<T>();
+        a.name = name;
+        Fill(a);
+        assets.Add(a);
+        return a;
+    }
+
+    /// <summary>A track piece: a water box 28 units long whose top is at y = 0, and its end point.</summary>
+    static TrackPiece Piece(string name, TrackPiece.pieceType type)
+    {
+        GameObject go = Prefab(name);
+        go.layer = WaterLayer;
+        var box = Add<BoxCollider>(go);
+        box.size = new Vector3(Var.trackWidth, 1f, Var.tileLength);
+        box.center = new Vector3(0f, -0.5f, Var.tileLength / 2f);
+        var piece = Add<TrackPiece>(go);
+        piece.Type = type;
+        piece.isWater = true;
+        piece.batchMeshes = false;
+        piece.endPoint.localPosition = new Vector3(0f, 0f, Var.tileLength);
+        piece.mysteryBoxes = new MysteryBox[0];
+        return piece;
+    }
+
+    static CurrencyItem Currency(string name, CurrencyType type)
+    {
+        var item = Add<CurrencyItem>(Prefab(name));
+        item.type = type;
+        return item;
+    }
+
+    static ShipSkin Skin(string name, string title, int price, ChallengeType challenge, BoatPower.Type power = BoatPower.Type.None, double value = 0)
+    {
+        GameObject go = Prefab(name);
+        var skin = Add<ShipSkin>(go);
+        skin.shipTitle = title;
+        skin.price = price;
+        skin.challengeType = challenge;
+        skin.challengeValue = value;
+        skin.canTry = power != BoatPower.Type.None;
+        if (power != BoatPower.Type.None) skin.powers.Add(new BoatPower { type = power, value = 1 });
+        return skin;
+    }
+
+    static T PawnBody<T>(GameObject go) where T : Pawn
+    {
+        var body = Add<Rigidbody>(go);
+        body.mass = 1f;
+        var capsule = Add<CapsuleCollider>(go);
+        capsule.radius = 0.5f; capsule.height = 1.5f; capsule.direction = 2;
+        Add<GameSound>(go);
+        return Add<T>(go);
+    }
+
+    // ---------------------------------------------------------------- building blocks
+
+    static GameObject Prefab(string name) => Obj(name, prefabs, true);
+
+    static GameObject Root(string name, List<GameObject> build)
+    {
+        GameObject go = Obj(name, null, false);
+        build.Add(go);
+        return go;
+    }
+
+    static GameObject Obj(string name, Transform parent, bool active)
+    {
+        var go = new GameObject(name);
+        if (!active) go.SetActive(false);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    static GameObject Instantiate(GameObject prefab, Transform parent)
+    {
+        // Made under an inactive holder so that the copy's Awake waits for the scene's order.
+        GameObject holder = Obj("holder", null, false);
+        GameObject copy = UnityEngine.Object.Instantiate(prefab, holder.transform);
+        copy.transform.SetParent(parent, false);
+        copy.SetActive(false);
+        UnityEngine.Object.DestroyImmediate(holder);
+        return copy;
+    }
+
+    /// <summary>Adds a component and fills its null serialized references, as the editor's scene has them.</summary>
+    public static T Add<T>(GameObject go) where T : Component
+    {
+        T c = go.GetComponent<T>();
+        if (c == null || typeof(T) == typeof(Transform) || !(c is T)) c = go.AddComponent<T>();
+        if (c is MonoBehaviour) Fill(c);
+        return c;
+    }
+
+    static bool Serialized(FieldInfo f) =>
+        !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
+        && !f.IsDefined(typeof(HideInInspector), false) && !f.IsDefined(typeof(HideInNormalInspectorAttribute), false);
+
+    static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>
+    {
+        { typeof(Renderer), typeof(MeshRenderer) }, { typeof(Collider), typeof(BoxCollider) },
+        { typeof(Graphic), typeof(Image) }, { typeof(MaskableGraphic), typeof(Image) }, { typeof(Selectable), typeof(Button) },
+        { typeof(Behaviour), typeof(Animator) }, { typeof(Component), typeof(RectTransform) },
+    };
+
+    /// <summary>Fills the null serialized fields of an object: engine objects get fresh children or blank
+    /// assets, arrays and lists start empty, serializable classes new, strings empty.</summary>
+    static void Fill(object target, GameObject owner = null, int depth = 0)
+    {
+        if (owner == null && target is Component comp) owner = comp.gameObject;
+        for (Type t = target.GetType(); t != null && t.Assembly != typeof(UnityEngine.Object).Assembly && t != typeof(object); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!Serialized(f)) continue;
+                object value = f.GetValue(target);
+                if (value is UnityEngine.Object o ? o != null : value != null) continue;
+                object made = Make(f.FieldType, f.Name, owner, depth);
+                if (made != null) f.SetValue(target, made);
+            }
+    }
+
+    static object Make(Type type, string name, GameObject owner, int depth)
+    {
+        if (type == typeof(string)) return "";
+        if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+        if (type == typeof(GameObject)) return owner == null ? null : Obj(name, owner.transform, true);
+        if (typeof(Component).IsAssignableFrom(type))
+        {
+            if (owner == null || type.Assembly != typeof(UnityEngine.Object).Assembly && !typeof(GameSound).IsAssignableFrom(type)) return null;
+            if (concrete.TryGetValue(type, out Type real)) type = real;
+            if (type.IsAbstract) return null;
+            GameObject child = Obj(name, owner.transform, true);
+            if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
+            Component c = child.AddComponent(type);
+            if (c is GameSound gs) gs.source = child.AddComponent<AudioSource>();
+            return c;
+        }
+        if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+        {
+            if (typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract || type.Assembly != typeof(UnityEngine.Object).Assembly) return null;
+            var blank = (UnityEngine.Object)Activator.CreateInstance(type);
+            blank.name = name;
+            return blank;
+        }
+        if (!type.IsValueType && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null && depth < 4 && !typeof(Delegate).IsAssignableFrom(type))
+        {
+            object made = Activator.CreateInstance(type);
+            Fill(made, owner, depth + 1);
+            return made;
+        }
+        return null;
+    }
+}

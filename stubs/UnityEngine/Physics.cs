@@ -1,0 +1,320 @@
+// Stand-in for Unity's 3D physics, plain: colliders are boxes (Box; Capsule, Sphere and Mesh by their
+// bounds) in their transform's space; raycasts hit them by layer mask and skip the collider the ray
+// starts in; each fixed step a Rigidbody moves by its velocity under gravity, forces and drag, turns
+// by its angular velocity and honours constraints and isKinematic; where its collider comes to
+// overlap another it is pushed out, and both get OnCollisionEnter.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16,
+        FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+    }
+
+    public struct Ray
+    {
+        public Vector3 origin, direction;
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Vector3 GetPoint(float distance) => origin + direction * distance;
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point, normal;
+        public float distance;
+        public Collider collider;
+        public Transform transform => collider != null ? collider.transform : null;
+        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
+    }
+
+    public struct ContactPoint
+    {
+        public Vector3 point, normal;
+        public Collider thisCollider, otherCollider;
+    }
+
+    public class Collision
+    {
+        public Collider collider;
+        public Vector3 relativeVelocity;
+        public ContactPoint[] contacts;
+        public int contactCount => contacts.Length;
+        public Transform transform => collider.transform;
+        public GameObject gameObject => collider.gameObject;
+        public Rigidbody rigidbody => collider.attachedRigidbody;
+        public ContactPoint GetContact(int index) => contacts[index];
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled = true;
+        public bool isTrigger;
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        /// <summary>The collider's box in its transform's space.</summary>
+        internal virtual Bounds LocalBox => new Bounds(Vector3.zero, Vector3.one);
+        internal bool Live => enabled && !destroyed && gameObject.activeInHierarchy;
+        public Bounds bounds
+        {
+            get
+            {
+                Bounds local = LocalBox;
+                var b = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
+                Vector3 e = local.extents;
+                for (int i = 0; i < 8; i++)
+                    b.Encapsulate(transform.TransformPoint(local.center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
+                return b;
+            }
+        }
+        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center, size = Vector3.one;
+        internal override Bounds LocalBox => new Bounds(center, size);
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+        internal override Bounds LocalBox => new Bounds(center, Vector3.one * radius * 2f);
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f, height = 2f;
+        public int direction = 1;
+        internal override Bounds LocalBox
+        {
+            get
+            {
+                Vector3 size = Vector3.one * radius * 2f;
+                size[direction] = Mathf.Max(height, radius * 2f);
+                return new Bounds(center, size);
+            }
+        }
+    }
+
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh;
+        public bool convex;
+        internal override Bounds LocalBox => sharedMesh != null ? sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.one);
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity, angularVelocity;
+        public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
+        public bool useGravity = true, isKinematic;
+        public RigidbodyConstraints constraints;
+        internal Vector3 force, torque;
+
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public void MovePosition(Vector3 p) => transform.position = p;
+        public void MoveRotation(Quaternion r) => transform.rotation = r;
+        public bool IsSleeping() => false;
+        public void ResetCenterOfMass() { }
+        public void ResetInertiaTensor() { }
+
+        public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
+        {
+            switch (mode)
+            {
+                case ForceMode.Force: force += f; break;
+                case ForceMode.Acceleration: force += f * mass; break;
+                case ForceMode.Impulse: velocity += f / mass; break;
+                case ForceMode.VelocityChange: velocity += f; break;
+            }
+        }
+        public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(f), mode);
+
+        public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force)
+        {
+            Vector3 inertia = Inertia();
+            Vector3 local = Quaternion.Inverse(transform.rotation) * t;
+            Vector3 accel = transform.rotation * new Vector3(local.x / inertia.x, local.y / inertia.y, local.z / inertia.z);
+            switch (mode)
+            {
+                case ForceMode.Force: torque += accel; break;
+                case ForceMode.Acceleration: torque += t; break;
+                case ForceMode.Impulse: angularVelocity += accel; break;
+                case ForceMode.VelocityChange: angularVelocity += t; break;
+            }
+        }
+
+        /// <summary>The principal moments of a solid box the size of the body's colliders.</summary>
+        Vector3 Inertia()
+        {
+            Collider c = GetComponent<Collider>();
+            Vector3 s = c != null ? Vector3.Scale(c.LocalBox.size, transform.lossyScale) : Vector3.one;
+            float k = mass / 12f;
+            return new Vector3(Mathf.Max(k * (s.y * s.y + s.z * s.z), 1e-4f), Mathf.Max(k * (s.x * s.x + s.z * s.z), 1e-4f), Mathf.Max(k * (s.x * s.x + s.y * s.y), 1e-4f));
+        }
+    }
+
+    public static class Physics
+    {
+        public const int DefaultRaycastLayers = -5;
+        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+        static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
+        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
+        {
+            if (ignore) { ignored.Add((a, b)); ignored.Add((b, a)); }
+            else { ignored.Remove((a, b)); ignored.Remove((b, a)); }
+        }
+
+        internal static void Removed(Component c)
+        {
+            if (!(c is Collider col)) return;
+            ignored.RemoveWhere(p => p.Item1 == (object)col || p.Item2 == (object)col);
+        }
+
+        static IEnumerable<Collider> Colliders() => GameObject.all.ToArray().SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Live);
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+            => Raycast(origin, direction, out _, maxDistance, layerMask);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+            => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        {
+            hitInfo = default;
+            direction = direction.normalized;
+            float best = maxDistance;
+            bool found = false;
+            foreach (Collider c in Colliders())
+            {
+                if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if (Intersect(c, origin, direction, out float t, out Vector3 normal) && t <= best)
+                {
+                    best = t; found = true;
+                    hitInfo = new RaycastHit { collider = c, distance = t, point = origin + direction * t, normal = normal };
+                }
+            }
+            return found;
+        }
+
+        /// <summary>Slab test in the collider's own space; a ray that starts inside misses.</summary>
+        static bool Intersect(Collider c, Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
+        {
+            distance = 0f; normal = Vector3.up;
+            Transform t = c.transform;
+            Bounds box = c.LocalBox;
+            Vector3 o = t.InverseTransformPoint(origin);
+            Vector3 d = t.InverseTransformPoint(origin + direction) - o;
+            if (box.Contains(o)) return false;
+            float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
+            int axis = 0; float sign = 1f;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(d[i]) < 1e-9f)
+                {
+                    if (o[i] < box.min[i] || o[i] > box.max[i]) return false;
+                    continue;
+                }
+                float t1 = (box.min[i] - o[i]) / d[i], t2 = (box.max[i] - o[i]) / d[i];
+                float s = -1f;
+                if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; s = 1f; }
+                if (t1 > tMin) { tMin = t1; axis = i; sign = s; }
+                tMax = Mathf.Min(tMax, t2);
+            }
+            if (tMin > tMax || tMin < 0f) return false;
+            distance = tMin;
+            Vector3 n = Vector3.zero;
+            n[axis] = sign / Mathf.Max(Mathf.Abs(t.lossyScale[axis]), 1e-6f);
+            normal = t.rotation * n;
+            normal.Normalize();
+            return true;
+        }
+
+        internal static void Simulate(float dt)
+        {
+            var bodies = GameObject.all.ToArray().SelectMany(g => g.components.OfType<Rigidbody>()).Where(b => !b.destroyed && b.gameObject.activeInHierarchy).ToList();
+            foreach (Rigidbody b in bodies)
+            {
+                if (b.isKinematic) { b.force = b.torque = Vector3.zero; continue; }
+                if (b.useGravity) b.velocity += gravity * dt;
+                b.velocity += b.force / b.mass * dt;
+                b.angularVelocity += b.torque * dt;
+                b.force = b.torque = Vector3.zero;
+                b.velocity *= Mathf.Clamp01(1f - b.drag * dt);
+                b.angularVelocity *= Mathf.Clamp01(1f - b.angularDrag * dt);
+                var k = b.constraints;
+                if ((k & RigidbodyConstraints.FreezePositionX) != 0) b.velocity.x = 0f;
+                if ((k & RigidbodyConstraints.FreezePositionY) != 0) b.velocity.y = 0f;
+                if ((k & RigidbodyConstraints.FreezePositionZ) != 0) b.velocity.z = 0f;
+                if ((k & RigidbodyConstraints.FreezeRotationX) != 0) b.angularVelocity.x = 0f;
+                if ((k & RigidbodyConstraints.FreezeRotationY) != 0) b.angularVelocity.y = 0f;
+                if ((k & RigidbodyConstraints.FreezeRotationZ) != 0) b.angularVelocity.z = 0f;
+                if (b.angularVelocity.magnitude > b.maxAngularVelocity) b.angularVelocity = b.angularVelocity.normalized * b.maxAngularVelocity;
+                b.transform.position += b.velocity * dt;
+                float w = b.angularVelocity.magnitude;
+                if (w > 0f) b.transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, b.angularVelocity / w) * b.transform.rotation;
+            }
+            Collide(bodies);
+        }
+
+        static void Collide(List<Rigidbody> bodies)
+        {
+            var now = new HashSet<(Collider, Collider)>();
+            var enters = new List<(Collider, Collider, Vector3, Vector3)>();
+            var all = Colliders().Where(c => !c.isTrigger).ToList();
+            foreach (Rigidbody b in bodies)
+            {
+                if (b.isKinematic) continue;
+                foreach (Collider mine in all.Where(c => c.attachedRigidbody == b).ToList())
+                    foreach (Collider other in all)
+                    {
+                        if (other.attachedRigidbody == b || ignored.Contains((mine, other))) continue;
+                        Bounds a = mine.bounds, o = other.bounds;
+                        if (!a.Intersects(o)) continue;
+                        // Push out along the axis of least penetration.
+                        int axis = 0; float push = float.MaxValue;
+                        for (int i = 0; i < 3; i++)
+                        {
+                            float up = o.max[i] - a.min[i], down = a.max[i] - o.min[i];
+                            float p = up < down ? up : -down;
+                            if (Mathf.Abs(p) < Mathf.Abs(push)) { push = p; axis = i; }
+                        }
+                        Vector3 n = Vector3.zero; n[axis] = Mathf.Sign(push);
+                        Rigidbody ob = other.attachedRigidbody;
+                        Vector3 relative = b.velocity - (ob != null ? ob.velocity : Vector3.zero);
+                        Vector3 move = Vector3.zero; move[axis] = push;
+                        b.transform.position += move;
+                        if (Vector3.Dot(b.velocity, n) < 0f) b.velocity -= n * Vector3.Dot(b.velocity, n);
+                        var key = (mine, other);
+                        now.Add(key); now.Add((other, mine));
+                        if (!touching.Contains(key) && !enters.Any(e => e.Item1 == other && e.Item2 == mine))
+                            enters.Add((mine, other, relative, n));
+                    }
+            }
+            touching = now;
+            foreach (var (mine, other, relative, n) in enters)
+            {
+                Vector3 point = mine.bounds.ClosestPoint(other.bounds.center);
+                Send(mine, other, relative, point, n);
+                Send(other, mine, -relative, point, -n);
+            }
+        }
+
+        static void Send(Collider self, Collider other, Vector3 relative, Vector3 point, Vector3 normal)
+        {
+            var collision = new Collision { collider = other, relativeVelocity = relative, contacts = new[] { new ContactPoint { point = point, normal = normal, thisCollider = self, otherCollider = other } } };
+            GameObject target = self.attachedRigidbody != null ? self.attachedRigidbody.gameObject : self.gameObject;
+            foreach (var mb in target.GetComponents<MonoBehaviour>())
+                if (mb.isActiveAndEnabled || mb.enabled) Engine.Call(mb, "OnCollisionEnter", collision);
+        }
+    }
+}
