@@ -59,8 +59,10 @@ public static class GameScene
         gameLogic.gemOffers = data.offers;
         gameLogic.bosses = data.bosses;
 
-        var resources = Add<ResourceManager>(Root("ResourceManager", build));
+        var resources = Root("ResourceManager", build).AddComponent<ResourceManager>();
         resources.prefabs = data.prefabs;
+        // The prefabs, effects and sound groups the resources point at: blank ones of their types.
+        Fill(resources, null, 0, true);
 
         var localization = Add<LocalizationManager>(Root("LocalizationManager", build));
         localization.enableLocalization = true;
@@ -103,6 +105,7 @@ public static class GameScene
         tutorial.tutorialCoinsL = data.coins; tutorial.tutorialCoinsR = data.coins;
         tutorial.tutorialJump = data.jump; tutorial.tutorialJump2 = data.jump;
         tutorial.tutorialRamps = data.jump; tutorial.tutorialObstacle = data.flat;
+        Add<CanvasGroup>(tutorial.tutorialText.gameObject);
 
         Add<OfflineBonus>(Root("OfflineBonus", build));
         Add<Challenges>(Root("Challenges", build));
@@ -112,6 +115,8 @@ public static class GameScene
         Add<Canvas>(ui);
         Menus(ui.transform);
         var gui = Add<GuiControl>(ui);
+        Add<Animator>(ui.GetComponentInChildren<InGameScreen>(true).racePositionText.gameObject);
+        Add<CanvasGroup>(gui.loadingScreen);
 
         Add<SecretMenu>(Root("SecretMenu", build));
         Add<AnalyticsInit>(Root("AnalyticsInit", build));
@@ -133,6 +138,9 @@ public static class GameScene
         Menu<StoreScreen>(parent, "Store");
         Menu<ShopMenu>(parent, "Shop");
         var missions = Menu<MissionScreen>(parent, "MissionScreen");
+        missions.missionTimerText.key = "newMissionsIn";
+        missions.missionAvailableText.key = "newMissionsAvailable";
+        for (int i = 0; i < 3; i++) missions.missions.Add(Add<MissionObjectUI>(Obj("Mission" + (i + 1), missions.missionHolder, true)));
         Menu<OptionsMenu>(parent, "Options");
         Menu<RewardScreen>(parent, "RewardScreen");
         Menu<MenuScreen>(parent, "ChallengeCompletePopup");
@@ -161,7 +169,8 @@ public static class GameScene
         public ResourceManager.Prefabs prefabs = new ResourceManager.Prefabs();
         public TrackPiece flat, finish, jump, coins, environment;
         public LevelData[] normalLevels, bonusLevels;
-        public ShipSkin[] skins;
+        public ShipSkin[] skins, racers;
+        public ShipSkin leader;
         public MissionData[] easy, medium, hard;
         public OfferData[] offers;
         public BossData[] bosses;
@@ -180,6 +189,7 @@ public static class GameScene
         d.environment.usageType = TrackPiece.UsageType.Environment;
         d.environment.isWater = false;
         d.environment.gameObject.layer = TrackLayer;
+        d.environment.meshCollider.enabled = false;
 
         d.skins = new[]
         {
@@ -192,6 +202,9 @@ public static class GameScene
             Skin("InstagramBoat", "Instagram boat", 0, ChallengeType.Instagram),
             Skin("FacebookBoat", "Facebook boat", 0, ChallengeType.Facebook),
         };
+
+        d.racers = Enumerable.Range(1, 6).Select(i => Skin("Racer" + i, "Racer " + i, 0, ChallengeType.TotalFlips)).ToArray();
+        d.leader = Skin("LeaderBoat", "Leader", 0, ChallengeType.TotalFlips);
 
         LevelData level = Level("Level1", LevelData.Type.Normal, d);
         LevelData bonus = Level("Bonus1", LevelData.Type.Normal, d);
@@ -226,7 +239,8 @@ public static class GameScene
         level.levelTrackPieces = new[] { d.flat, d.coins, d.jump };
         level.length = 20;
         level.clouds = new Cloud[0];
-        level.regularRacers = d.skins.Take(3).ToArray();
+        level.regularRacers = d.racers;
+        level.bossRacer = d.leader;
         level.obstacles = new LevelData.ObstacleDataList();
         return level;
     }
@@ -255,20 +269,31 @@ public static class GameScene
         return a;
     }
 
-    /// <summary>A track piece: a water box 28 units long whose top is at y = 0, and its end point.</summary>
+    /// <summary>A track piece: a water surface 28 units long at y = 0 (its collider, on the water layer),
+    /// and its end point. A jump piece has a wave: a slope on the water layer that boats ride up and off.</summary>
     static TrackPiece Piece(string name, TrackPiece.pieceType type)
     {
         GameObject go = Prefab(name);
         go.layer = WaterLayer;
-        var box = Add<BoxCollider>(go);
-        box.size = new Vector3(Var.trackWidth, 1f, Var.tileLength);
-        box.center = new Vector3(0f, -0.5f, Var.tileLength / 2f);
-        var piece = Add<TrackPiece>(go);
+        var surface = Add<MeshCollider>(go);
+        surface.sharedMesh = new Mesh { name = name, bounds = new Bounds(new Vector3(0f, -0.5f, Var.tileLength / 2f), new Vector3(Var.trackWidth, 1f, Var.tileLength)) };
+        var piece = go.AddComponent<TrackPiece>();
+        piece.meshCollider = surface;
+        piece.rend = Add<MeshRenderer>(go);
+        Fill(piece);
         piece.Type = type;
         piece.isWater = true;
         piece.batchMeshes = false;
         piece.endPoint.localPosition = new Vector3(0f, 0f, Var.tileLength);
-        piece.mysteryBoxes = new MysteryBox[0];
+        if (type == TrackPiece.pieceType.Jump)
+        {
+            GameObject wave = Obj("Wave", go.transform, true);
+            wave.layer = WaterLayer;
+            wave.transform.localPosition = new Vector3(0f, 0.5f, 14f);
+            wave.transform.localRotation = Quaternion.Euler(-14f, 0f, 0f);
+            Add<BoxCollider>(wave).size = new Vector3(Var.trackWidth, 1f, 8f);
+            Add<TrackPieceCollider>(wave).owner = piece;
+        }
         return piece;
     }
 
@@ -332,6 +357,13 @@ public static class GameScene
         return copy;
     }
 
+    static Component AddComponentFilled(this GameObject go, Type type)
+    {
+        Component c = go.AddComponent(type);
+        Fill(c);
+        return c;
+    }
+
     /// <summary>Adds a component and fills its null serialized references, as the editor's scene has them.</summary>
     public static T Add<T>(GameObject go) where T : Component
     {
@@ -345,6 +377,16 @@ public static class GameScene
         !f.IsStatic && !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
         && !f.IsDefined(typeof(HideInInspector), false) && !f.IsDefined(typeof(HideInNormalInspectorAttribute), false);
 
+    /// <summary>The game's own components that a scene reference never makes by itself: the scene's
+    /// singletons, menus, pawns and pieces are placed on purpose.</summary>
+    static readonly Type[] NotFilled =
+    {
+        typeof(MenuScreen), typeof(Pawn), typeof(TrackPiece), typeof(ShipSkin), typeof(Item), typeof(JumpRamp), typeof(Obstacle),
+        typeof(WaterDock), typeof(Cloud), typeof(FinishLine), typeof(GameLogic), typeof(World), typeof(GuiControl), typeof(GameCamera),
+        typeof(Background), typeof(Tutorial), typeof(OfflineBonus), typeof(Challenges), typeof(RacingControl), typeof(Purchaser),
+        typeof(Sunlight), typeof(Sound), typeof(ResourceManager), typeof(LocalizationManager), typeof(Rennotra.Console), typeof(SecretMenu),
+    };
+
     static readonly Dictionary<Type, Type> concrete = new Dictionary<Type, Type>
     {
         { typeof(Renderer), typeof(MeshRenderer) }, { typeof(Collider), typeof(BoxCollider) },
@@ -354,35 +396,49 @@ public static class GameScene
 
     /// <summary>Fills the null serialized fields of an object: engine objects get fresh children or blank
     /// assets, arrays and lists start empty, serializable classes new, strings empty.</summary>
-    static void Fill(object target, GameObject owner = null, int depth = 0)
+    static void Fill(object target, GameObject owner = null, int depth = 0, bool prefabMode = false)
     {
-        if (owner == null && target is Component comp) owner = comp.gameObject;
+        if (owner == null && target is Component comp && !prefabMode) owner = comp.gameObject;
         for (Type t = target.GetType(); t != null && t.Assembly != typeof(UnityEngine.Object).Assembly && t != typeof(object); t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (!Serialized(f)) continue;
                 object value = f.GetValue(target);
+                if (value != null && !(value is UnityEngine.Object) && f.FieldType.IsClass && f.FieldType.Assembly == typeof(GameLogic).Assembly && depth < 4)
+                    Fill(value, owner, depth + 1, prefabMode);
                 if (value is UnityEngine.Object o ? o != null : value != null) continue;
-                object made = Make(f.FieldType, f.Name, owner, depth);
+                object made = Make(f.FieldType, f.Name, owner, depth, prefabMode);
                 if (made != null) f.SetValue(target, made);
             }
     }
 
-    static object Make(Type type, string name, GameObject owner, int depth)
+    static object Make(Type type, string name, GameObject owner, int depth, bool prefabMode)
     {
+        if (prefabMode && typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(GameLogic).Assembly)
+            return Prefab(name).AddComponentFilled(type);
+        if (type == typeof(AudioGroup))
+        {
+            var group = Asset<AudioGroup>(name);
+            group.clipList = new[] { new AudioClip { name = name } };
+            return group;
+        }
         if (type == typeof(string)) return "";
         if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
         if (type == typeof(GameObject)) return owner == null ? null : Obj(name, owner.transform, true);
         if (typeof(Component).IsAssignableFrom(type))
         {
-            if (owner == null || type.Assembly != typeof(UnityEngine.Object).Assembly && !typeof(GameSound).IsAssignableFrom(type)) return null;
+            bool own = type.Assembly == typeof(GameLogic).Assembly;
+            if (owner == null || own && (depth >= 3 || NotFilled.Any(t => t.IsAssignableFrom(type)))) return null;
             if (concrete.TryGetValue(type, out Type real)) type = real;
             if (type.IsAbstract) return null;
             GameObject child = Obj(name, owner.transform, true);
             if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
             Component c = child.AddComponent(type);
             if (c is GameSound gs) gs.source = child.AddComponent<AudioSource>();
+            if (c is Selectable) child.AddComponent<Animator>();
+            if (c is LocalizedText) child.AddComponent<Text>();
+            if (own) Fill(c, child, depth + 1);
             return c;
         }
         if (typeof(UnityEngine.Object).IsAssignableFrom(type))
@@ -395,7 +451,7 @@ public static class GameScene
         if (!type.IsValueType && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null && depth < 4 && !typeof(Delegate).IsAssignableFrom(type))
         {
             object made = Activator.CreateInstance(type);
-            Fill(made, owner, depth + 1);
+            Fill(made, owner, depth + 1, prefabMode);
             return made;
         }
         return null;

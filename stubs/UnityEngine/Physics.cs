@@ -278,22 +278,36 @@ namespace UnityEngine
                     foreach (Collider other in all)
                     {
                         if (other.attachedRigidbody == b || ignored.Contains((mine, other))) continue;
-                        Bounds a = mine.bounds, o = other.bounds;
-                        if (!a.Intersects(o)) continue;
-                        // Push out along the axis of least penetration.
-                        int axis = 0; float push = float.MaxValue;
+                        // Resolved in the other collider's own space, so a tilted box acts as a slope.
+                        if (!mine.bounds.Intersects(other.bounds)) continue;
+                        Transform ot = other.transform;
+                        Bounds box = other.LocalBox;
+                        Vector3 c = ot.InverseTransformPoint(mine.bounds.center), e = mine.bounds.extents, ls = ot.lossyScale;
+                        Quaternion inv = Quaternion.Inverse(ot.rotation);
+                        Vector3 half = Vector3.zero;
                         for (int i = 0; i < 3; i++)
                         {
-                            float up = o.max[i] - a.min[i], down = a.max[i] - o.min[i];
-                            float p = up < down ? up : -down;
-                            if (Mathf.Abs(p) < Mathf.Abs(push)) { push = p; axis = i; }
+                            Vector3 axis = Vector3.zero; axis[i] = e[i];
+                            Vector3 local = inv * axis;
+                            for (int j = 0; j < 3; j++) half[j] += Mathf.Abs(local[j]) / Mathf.Max(Mathf.Abs(ls[j]), 1e-6f);
                         }
-                        Vector3 n = Vector3.zero; n[axis] = Mathf.Sign(push);
+                        int axisIndex = -1; float push = float.MaxValue;
+                        for (int i = 0; i < 3; i++)
+                        {
+                            float up = box.max[i] - (c[i] - half[i]), down = (c[i] + half[i]) - box.min[i];
+                            if (up <= 0f || down <= 0f) { axisIndex = -1; break; }
+                            float p = up < down ? up : -down;
+                            float worldDepth = Mathf.Abs(p * ls[i]);
+                            if (worldDepth < Mathf.Abs(push)) { push = Mathf.Sign(p) * worldDepth; axisIndex = i; }
+                        }
+                        if (axisIndex < 0) continue;
+                        Vector3 n = Vector3.zero; n[axisIndex] = 1f;
+                        n = (ot.rotation * n).normalized * Mathf.Sign(push);
                         Rigidbody ob = other.attachedRigidbody;
                         Vector3 relative = b.velocity - (ob != null ? ob.velocity : Vector3.zero);
-                        Vector3 move = Vector3.zero; move[axis] = push;
-                        b.transform.position += move;
-                        if (Vector3.Dot(b.velocity, n) < 0f) b.velocity -= n * Vector3.Dot(b.velocity, n);
+                        b.transform.position += n * Mathf.Abs(push);
+                        float into = Vector3.Dot(b.velocity, n);
+                        if (into < 0f) b.velocity -= n * into;
                         var key = (mine, other);
                         now.Add(key); now.Add((other, mine));
                         if (!touching.Contains(key) && !enters.Any(e => e.Item1 == other && e.Item2 == mine))

@@ -1,8 +1,12 @@
 // Test base: each test gets a fresh data folder, fresh game statics and a fresh engine, and boots
 // the "Game" scene through the example host as the start command does.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -18,9 +22,32 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(dataDir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         Engine.Reset();
-        // Statics start as on a fresh process: rerun every static initializer of the game.
-        foreach (Type t in typeof(GameLogic).Assembly.GetTypes().Where(t => t.TypeInitializer != null && !t.ContainsGenericParameters))
-            t.TypeInitializer.Invoke(null, null);
+        LeanTween.cancelAll();
+        UnityEngine.Purchasing.StandInStore.paid = false;
+        // The game's statics start as on a fresh process.
+        foreach (var (field, value) in Initial.Value) field.SetValue(null, Copy(value));
+        Var.savePath = Application.persistentDataPath + "/saveData.bin";
+    }
+
+    /// <summary>The game's static fields as their initializers leave them.</summary>
+    static readonly Lazy<List<(FieldInfo, object)>> Initial = new Lazy<List<(FieldInfo, object)>>(() =>
+    {
+        var list = new List<(FieldInfo, object)>();
+        foreach (Type t in typeof(GameLogic).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+        {
+            RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (!f.IsInitOnly && !f.IsLiteral) list.Add((f, Copy(f.GetValue(null))));
+        }
+        return list;
+    });
+
+    static object Copy(object value)
+    {
+        if (value is Array a) return a.Clone();
+        if (value is IList || value is IDictionary || value is ICollection && value.GetType().IsGenericType)
+            return Activator.CreateInstance(value.GetType(), value);
+        return value;
     }
 
     public void Dispose()
