@@ -185,6 +185,13 @@ public static class GameScene
         d.coins = Piece("WaterPiece_Coins", TrackPiece.pieceType.Obstacle);
         d.jump = Piece("WaterPiece_Jump", TrackPiece.pieceType.Jump);
         d.finish = Piece("WaterPiece_Finishline", TrackPiece.pieceType.Finishline);
+        d.prefabs.mysteryBox = Add<MysteryBox>(Prefab("MysteryBox"));
+        d.finish.mysteryBoxes = new[] { Place(d.prefabs.mysteryBox, d.finish, new Vector3(0f, 0.8f, 6f)) };
+        GameObject line = Obj("FinishLine", d.finish.transform, true);
+        line.transform.localPosition = new Vector3(0f, 0f, 14f);
+        Add<FinishLine>(line);
+        for (int i = 0; i < 5; i++) Place(d.prefabs.coin, d.coins, new Vector3(0f, 0.8f, 4f + 4f * i));
+        Place(d.prefabs.gem, d.coins, new Vector3(0f, 0.8f, 24f));
         d.environment = Piece("Environment", TrackPiece.pieceType.Obstacle);
         d.environment.usageType = TrackPiece.UsageType.Environment;
         d.environment.isWater = false;
@@ -213,6 +220,7 @@ public static class GameScene
 
         var player = Prefab("Player");
         d.prefabs.player = PawnBody<PlayerControl>(player);
+        d.prefabs.player.baseFastSpeed = 40f;
         d.prefabs.bot = PawnBody<BotBoat>(Prefab("BotBoat"));
         d.prefabs.boss = PawnBody<Boss>(Prefab("Boss"));
 
@@ -289,12 +297,21 @@ public static class GameScene
         {
             GameObject wave = Obj("Wave", go.transform, true);
             wave.layer = WaterLayer;
-            wave.transform.localPosition = new Vector3(0f, 0.5f, 14f);
-            wave.transform.localRotation = Quaternion.Euler(-14f, 0f, 0f);
-            Add<BoxCollider>(wave).size = new Vector3(Var.trackWidth, 1f, 8f);
+            wave.transform.localPosition = new Vector3(0f, 1.2f, 14f);
+            wave.transform.localRotation = Quaternion.Euler(-20f, 0f, 0f);
+            Add<BoxCollider>(wave).size = new Vector3(Var.trackWidth, 1f, 10f);
             Add<TrackPieceCollider>(wave).owner = piece;
         }
         return piece;
+    }
+
+    /// <summary>A copy of an item prefab laid on a piece.</summary>
+    static T Place<T>(T prefab, TrackPiece piece, Vector3 position) where T : Component
+    {
+        T item = UnityEngine.Object.Instantiate(prefab, piece.transform);
+        item.transform.localPosition = position;
+        item.name = prefab.name;
+        return item;
     }
 
     static CurrencyItem Currency(string name, CurrencyType type)
@@ -320,7 +337,8 @@ public static class GameScene
     static T PawnBody<T>(GameObject go) where T : Pawn
     {
         var body = Add<Rigidbody>(go);
-        body.mass = 1f;
+        body.mass = 0.2f;
+        body.constraints = RigidbodyConstraints.FreezeRotationY | RigidbodyConstraints.FreezeRotationZ;
         var capsule = Add<CapsuleCollider>(go);
         capsule.radius = 0.5f; capsule.height = 1.5f; capsule.direction = 2;
         Add<GameSound>(go);
@@ -425,7 +443,7 @@ public static class GameScene
         if (type == typeof(string)) return "";
         if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
-        if (type == typeof(GameObject)) return owner == null ? null : Obj(name, owner.transform, true);
+        if (type == typeof(GameObject)) return owner == null ? null : Obj(name, name.EndsWith("Template") ? prefabs : owner.transform, true);
         if (typeof(Component).IsAssignableFrom(type))
         {
             bool own = type.Assembly == typeof(GameLogic).Assembly;
@@ -433,6 +451,9 @@ public static class GameScene
             if (concrete.TryGetValue(type, out Type real)) type = real;
             if (type.IsAbstract) return null;
             GameObject child = Obj(name, owner.transform, true);
+            // What the game instantiates (effects, flying coins, templates) is a prefab, not a scene object.
+            if (typeof(GameEffect).IsAssignableFrom(type) || type == typeof(CurrencyParticle) || name.EndsWith("Template"))
+                child.transform.SetParent(prefabs, false);
             if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
             Component c = child.AddComponent(type);
             if (c is GameSound gs) gs.source = child.AddComponent<AudioSource>();

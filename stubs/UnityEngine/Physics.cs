@@ -308,6 +308,12 @@ namespace UnityEngine
                         b.transform.position += n * Mathf.Abs(push);
                         float into = Vector3.Dot(b.velocity, n);
                         if (into < 0f) b.velocity -= n * into;
+                        // Resting on a surface: contact friction settles the body on it, when it lies on its underside.
+                        if (n.y > 0.5f && Vector3.Dot(b.transform.up, n) > 0f)
+                        {
+                            b.angularVelocity *= 0.8f;
+                            b.transform.rotation = Quaternion.Slerp(b.transform.rotation, Quaternion.FromToRotation(b.transform.up, n) * b.transform.rotation, 0.2f);
+                        }
                         var key = (mine, other);
                         now.Add(key); now.Add((other, mine));
                         if (!touching.Contains(key) && !enters.Any(e => e.Item1 == other && e.Item2 == mine))

@@ -1,0 +1,109 @@
+// The race: from the play button to the finish line on the engine stand-in's plain physics, the
+// crash, the first-run tutorial race, and the rules the race rests on.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class RaceTests : GameTest
+{
+    /// <summary>Holds on the water and lets go up a wave, as a careful player does, until the race ends.</summary>
+    static void Race(float seconds)
+    {
+        for (int f = 0; f < seconds * 60 && The.gameLogic.gameState == GameState.Gameplay; f++)
+        {
+            Input.SetMouseButton(!The.player.inAir && The.player.body.velocity.y < 0.5f);
+            Program.Frames(1);
+        }
+        Input.SetMouseButton(false);
+    }
+
+    static void StartRace()
+    {
+        TutorialDone();
+        Boot();
+        Press("MissionScreen.CloseButton");
+        Seconds(1);
+        Press("GuiControl.StartGame");
+    }
+
+    [Fact]
+    public void RaceToTheFinishEndsWithThePlaceAndTheRunCountedAndSaved()
+    {
+        StartRace();
+        Assert.Equal(GameState.Gameplay, The.gameLogic.gameState);
+        Assert.True(The.gameUI.inGameScreen.open);
+        Seconds(2);
+        // Pawns on the shown track move; one laid far ahead waits until its water is shown.
+        Assert.All(The.gameLogic.pawns.Where(p => p.transform.position.z < The.player.transform.position.z + 100f), p => Assert.True(p.body.velocity.z > 1f, p.name));
+
+        Race(120);
+        Assert.Contains(The.gameLogic.gameOverType, new[] { GameOverType.WinRace, GameOverType.LoseRace });
+        Assert.True(Var.scoreInRun > The.gameLogic.placeBonuses.Min());
+        Assert.Equal(Var.scoreInRun, Var.totalScore);
+        Seconds(3);
+        Assert.True(The.gameUI.missionScreen.open || The.gameUI.gameOverScreen.open);
+
+        Var.totalScore = 0;
+        Var.LoadData();
+        Assert.Equal(Var.scoreInRun, Var.totalScore);
+        Assert.Equal(1, Var.timesFinished);
+    }
+
+    [Fact]
+    public void HeldThroughAJumpTheBoatFlipsForCoinsAndLandingUpsideDownCrashes()
+    {
+        StartRace();
+        Input.SetMouseButton(true);
+        for (int f = 0; f < 60 * 60 && The.gameLogic.gameState == GameState.Gameplay; f++) Program.Frames(1);
+        Assert.True(Var.flipCount > 0);
+        Assert.True(Var.scoreInRun >= Var.flipCount * Var.coinsPerFlip);
+        Assert.True(The.player.crashed);
+        Assert.Equal(GameOverType.Crash, The.gameLogic.gameOverType);
+    }
+
+    [Fact]
+    public void FirstRunRacesTheTutorialTrackAloneAndMarksTheTutorialDone()
+    {
+        Boot();
+        Press("GuiControl.StartGame");
+        Assert.Single(The.gameLogic.pawns);
+        Race(120);
+        Assert.Equal(GameOverType.WinRace, The.gameLogic.gameOverType);
+        Seconds(3);
+        Assert.True(The.gameUI.gameOverScreen.open);
+        Assert.True(Var.tutorialCompleted);
+    }
+
+    [Fact]
+    public void PlacesFollowTheOrderAlongTheTrack()
+    {
+        StartRace();
+        Seconds(1);
+        var bots = The.gameLogic.pawns.Where(p => p != The.player).ToList();
+        foreach (Pawn bot in bots) bot.transform.position = The.player.transform.position - new Vector3(0f, 0f, 3f);
+        Seconds(0.1f);
+        Assert.Equal(1, The.player.racePosition);
+        Assert.Equal("1st", The.gameUI.inGameScreen.racePositionText.text);
+
+        foreach (Pawn bot in bots) bot.transform.position = The.player.transform.position + new Vector3(0f, 0f, 3f);
+        Seconds(0.1f);
+        Assert.Equal(The.racingControl.racerCount + 1, The.player.racePosition);
+    }
+
+    [Fact]
+    public void ItemsAreCollectedOnlyWithinTheirRadius()
+    {
+        StartRace();
+        CurrencyItem coin = Object.Instantiate(The.resources.prefabs.coin);
+        coin.transform.position = The.player.transform.position + new Vector3(coin.radius + 1f, 0f, 0f);
+        The.player.body.velocity = Vector3.zero;
+        Program.Frames(2);
+        Assert.True(coin != null);
+        Assert.Equal(0, Var.scoreInRun);
+
+        coin.transform.position = The.player.transform.position + new Vector3(coin.radius * 0.5f, 0f, 0f);
+        Program.Frames(2);
+        Assert.True(coin == null);
+        Assert.True(Var.scoreInRun > 0);
+    }
+}
