@@ -66,6 +66,35 @@ public abstract class GameTest : IDisposable
 
     protected static object Press(string command) => Program.Press(command.Split(' '));
 
+    /// <summary>Holds on the water and lets go up a wave, as a careful player does, until the race ends.</summary>
+    protected static void Race(float seconds)
+    {
+        for (int f = 0; f < seconds * 60 && The.gameLogic.gameState == GameState.Gameplay; f++)
+        {
+            Input.SetMouseButton(!The.player.inAir && The.player.body.velocity.y < 0.5f);
+            Program.Frames(1);
+        }
+        Input.SetMouseButton(false);
+    }
+
+    /// <summary>Boots a save whose tutorial is done, leaves the missions and presses play.</summary>
+    protected static void StartRace()
+    {
+        TutorialDone();
+        Boot();
+        if (The.gameUI.missionScreen.open) Press("MissionScreen.CloseButton");
+        Seconds(1);
+        Press("GuiControl.StartGame");
+    }
+
+    /// <summary>Carries the player to the last piece before the finish line and races it to the end.</summary>
+    protected static void FinishRace()
+    {
+        float finish = Var.levelCompleteDistance + Var.levelDistanceStart;
+        The.player.transform.position = new Vector3(0f, 0.5f, finish - 30f);
+        Race(30);
+    }
+
     /// <summary>A save whose tutorial is done, written before the boot.</summary>
     protected static void TutorialDone()
     {

@@ -6,26 +6,6 @@ using Xunit;
 
 public class RaceTests : GameTest
 {
-    /// <summary>Holds on the water and lets go up a wave, as a careful player does, until the race ends.</summary>
-    static void Race(float seconds)
-    {
-        for (int f = 0; f < seconds * 60 && The.gameLogic.gameState == GameState.Gameplay; f++)
-        {
-            Input.SetMouseButton(!The.player.inAir && The.player.body.velocity.y < 0.5f);
-            Program.Frames(1);
-        }
-        Input.SetMouseButton(false);
-    }
-
-    static void StartRace()
-    {
-        TutorialDone();
-        Boot();
-        Press("MissionScreen.CloseButton");
-        Seconds(1);
-        Press("GuiControl.StartGame");
-    }
-
     [Fact]
     public void RaceToTheFinishEndsWithThePlaceAndTheRunCountedAndSaved()
     {
