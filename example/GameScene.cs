@@ -18,6 +18,8 @@ public static class GameScene
     public const int WaterLayer = 4, GroundLayer = 8, TrackLayer = 10;
     static Transform prefabs;
     static readonly List<UnityEngine.Object> assets = new List<UnityEngine.Object>();
+    static SceneData data;
+    static ResourceManager resourcesPrefab;
 
     /// <summary>An object, or a prefab or asset, of that type and name (for the host's commands).</summary>
     public static UnityEngine.Object FindNamed(string name, Type type)
@@ -37,12 +39,19 @@ public static class GameScene
 
     public static void Build()
     {
-        assets.Clear();
         var build = new List<GameObject>();
-        prefabs = Obj("Prefabs", null, false).transform;
-
-        // Data and prefabs first: the scene's components point at them.
-        var data = Data();
+        if (prefabs == null)
+        {
+            // Prefabs and data assets are made once and outlive scene loads, as a project's assets do.
+            assets.Clear();
+            prefabs = Obj("Prefabs", null, false).transform;
+            UnityEngine.Object.DontDestroyOnLoad(prefabs.gameObject);
+            data = Data();
+            resourcesPrefab = Prefab("ResourceManager").AddComponent<ResourceManager>();
+            resourcesPrefab.prefabs = data.prefabs;
+            // The prefabs, effects and sound groups the resources point at: blank ones of their types.
+            Fill(resourcesPrefab, null, 0, true);
+        }
 
         GameObject logic = Root("GameLogic", build);
         var gameLogic = Add<GameLogic>(logic);
@@ -59,10 +68,7 @@ public static class GameScene
         gameLogic.gemOffers = data.offers;
         gameLogic.bosses = data.bosses;
 
-        var resources = Root("ResourceManager", build).AddComponent<ResourceManager>();
-        resources.prefabs = data.prefabs;
-        // The prefabs, effects and sound groups the resources point at: blank ones of their types.
-        Fill(resources, null, 0, true);
+        build.Add(Instantiate(resourcesPrefab.gameObject, null));
 
         var localization = Add<LocalizationManager>(Root("LocalizationManager", build));
         localization.enableLocalization = true;
@@ -95,10 +101,7 @@ public static class GameScene
         racing.racerCount = 4;
         racing.lastSpawnFormFinish = 6;
 
-        GameObject playerObject = Instantiate(data.prefabs.player.gameObject, null);
-        playerObject.name = "Player";
-        playerObject.SetActive(false);
-        build.Add(playerObject);
+        build.Add(Instantiate(data.prefabs.player.gameObject, null));
 
         var tutorial = Add<Tutorial>(Root("Tutorial", build));
         tutorial.tutorialPieceLeft = data.flat; tutorial.tutorialPieceRight = data.flat;
@@ -369,8 +372,9 @@ public static class GameScene
         // Made under an inactive holder so that the copy's Awake waits for the scene's order.
         GameObject holder = Obj("holder", null, false);
         GameObject copy = UnityEngine.Object.Instantiate(prefab, holder.transform);
-        copy.transform.SetParent(parent, false);
         copy.SetActive(false);
+        copy.transform.SetParent(parent, false);
+        copy.name = prefab.name;
         UnityEngine.Object.DestroyImmediate(holder);
         return copy;
     }
