@@ -211,7 +211,10 @@ public static class GameScene
             Skin("TwitterBoat", "Twitter boat", 0, ChallengeType.Twitter),
             Skin("InstagramBoat", "Instagram boat", 0, ChallengeType.Instagram),
             Skin("FacebookBoat", "Facebook boat", 0, ChallengeType.Facebook),
+            Skin("BossBoat", "Boss boat", 0, ChallengeType.TotalFlips, value: 1000),
         };
+        d.skins.Last().type = ShipSkin.Type.Boss;
+        d.skins.Last().isSecret = true;
 
         d.racers = Enumerable.Range(1, 6).Select(i => Skin("Racer" + i, "Racer " + i, 0, ChallengeType.TotalFlips)).ToArray();
         d.leader = Skin("LeaderBoat", "Leader", 0, ChallengeType.TotalFlips);
@@ -232,12 +235,22 @@ public static class GameScene
         d.hard = new[] { Mission("Hard_Win", ChallengeType.Wins, 5, 20) };
         d.offers = new[] { Offer("Gems100", 100), Offer("Gems500", 500) };
 
+        GameObject barrel = Prefab("ThrowableBarrel");
+        barrel.tag = "Obstacle";
+        Add<Rigidbody>(barrel);
+        Add<BoxCollider>(barrel);
+        var thrown = Add<ThrowableObstacle>(barrel);
+        thrown.body = barrel.GetComponent<Rigidbody>();
         var boss = Asset<BossData>("Boss1");
         boss.level = Level("BossLevel", LevelData.Type.Boss, d);
-        boss.skin = d.skins[1];
-        boss.aiPattern = new BossData.AiPatternSegment[0];
-        boss.extraPatterns = new BossData.AiPatternSegment[0];
-        boss.extraTrackPieces = new TrackPiece[0];
+        boss.skin = d.skins.First(s => s.type == ShipSkin.Type.Boss);
+        boss.aiPattern = new[]
+        {
+            new BossData.AiPatternSegment { throwObstacle = thrown, throwCount = 2, throwGapTime = 0.5f, pause = 2f },
+            new BossData.AiPatternSegment { throwItem = d.prefabs.gem, throwCount = 1, pause = 1f },
+        };
+        boss.extraPatterns = new[] { new BossData.AiPatternSegment { throwObstacle = thrown, throwCount = 1, pause = 1f } };
+        boss.extraTrackPieces = new[] { d.jump };
         d.bosses = new[] { boss };
         return d;
     }
@@ -462,6 +475,7 @@ public static class GameScene
             Component c = child.AddComponent(type);
             if (c is GameSound gs) gs.source = child.AddComponent<AudioSource>();
             if (c is Selectable) child.AddComponent<Animator>();
+            if (c is Image && name.IndexOf("button", StringComparison.OrdinalIgnoreCase) >= 0) child.AddComponent<Button>();
             if (c is LocalizedText) child.AddComponent<Text>();
             if (own) Fill(c, child, depth + 1);
             return c;
