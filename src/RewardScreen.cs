@@ -346,20 +346,22 @@ public class RewardScreen : MenuScreen
         switch (screenType)
         {
             case Type.LuckyBox:
+                // The first box's reward was counted when SetReward drew it.
+                int counted = collectedTwice ? 0 : reward;
                 switch (currencyType)
                 {
                     case CurrencyType.Primary:
-                        The.gameLogic.StartCoroutine(CoinFlyEffect(currencyRewardsHolder.position, The.gameUI.currencyParticle, (System.Int32)(Var.totalScore - Var.scoreInRun), reward, The.gameUI.primaryCurrencyText, The.gameUI.primaryCurencyImage.transform, currencyType));
-                        Var.totalScore += reward;
+                        The.gameLogic.StartCoroutine(CoinFlyEffect(currencyRewardsHolder.position, The.gameUI.currencyParticle, (System.Int32)(Var.totalScore - Var.scoreInRun) - counted, reward, The.gameUI.primaryCurrencyText, The.gameUI.primaryCurencyImage.transform, currencyType));
+                        Var.totalScore += reward - counted;
                         Var.SaveData();
                         break;
                     case CurrencyType.Secondary:
-                        The.gameLogic.StartCoroutine(CoinFlyEffect(currencyRewardsHolder.position, The.gameUI.currencyParticle, Var.totalGems, reward, The.gameUI.secondaryCurrencyText, The.gameUI.SecondaryCurrencyImage.transform, currencyType));
-                        Var.totalGems += reward;
+                        The.gameLogic.StartCoroutine(CoinFlyEffect(currencyRewardsHolder.position, The.gameUI.currencyParticle, Var.totalGems - counted, reward, The.gameUI.secondaryCurrencyText, The.gameUI.SecondaryCurrencyImage.transform, currencyType));
+                        Var.totalGems += reward - counted;
                         Var.SaveData();
                         break;
                     case CurrencyType.GasCan:
-                        Var.availableFreeRaces += 1;
+                        if (collectedTwice) Var.availableFreeRaces += 1;
                         Var.SaveData();
                         The.gameLogic.StartCoroutine(CloseLuckyBox());
                         break;
@@ -376,6 +378,7 @@ public class RewardScreen : MenuScreen
                 {
                     The.gameLogic.StartCoroutine(CoinFlyEffect(gemValueText.transform.position, The.gameUI.currencyParticle, Var.totalGems, Var.gemsInRun, The.gameUI.secondaryCurrencyText, The.gameUI.SecondaryCurrencyImage.transform, CurrencyType.Secondary));
                     Var.totalGems += Var.gemsInRun;
+                    Var.SaveData();
 
                 }
 
@@ -393,6 +396,7 @@ public class RewardScreen : MenuScreen
                 break;
             case Type.BossToken:
                 Var.currentTokens++;
+                Var.SaveData();
                 CloseToGameOver();
                 break;
         }
