@@ -142,7 +142,8 @@ public static class GameScene
         missions.missionAvailableText.key = "newMissionsAvailable";
         for (int i = 0; i < 3; i++) missions.missions.Add(Add<MissionObjectUI>(Obj("Mission" + (i + 1), missions.missionHolder, true)));
         Menu<OptionsMenu>(parent, "Options");
-        Menu<RewardScreen>(parent, "RewardScreen");
+        var reward = Menu<RewardScreen>(parent, "RewardScreen");
+        reward.currencyIcons = new[] { "CoinIcon", "GemIcon" }.Select(n => Add<Image>(Obj(n, reward.currencyRewardsHolder, true))).ToArray();
         Menu<MenuScreen>(parent, "ChallengeCompletePopup");
         Menu<DuckyPopup>(parent, "SpecialBoatPopup");
         Menu<OfferPopup>(parent, "OfferPopup");
@@ -245,7 +246,7 @@ public static class GameScene
         level.type = type;
         level.environment = d.environment;
         level.levelTrackPieces = new[] { d.flat, d.coins, d.jump };
-        level.length = 20;
+        level.length = 24;
         level.clouds = new Cloud[0];
         level.regularRacers = d.racers;
         level.bossRacer = d.leader;

@@ -82,6 +82,7 @@ public abstract class GameTest : IDisposable
     {
         TutorialDone();
         Boot();
+        Var.mysteryBoxRun = false; // the boot draws it at random; a test that wants a box sets it
         if (The.gameUI.missionScreen.open) Press("MissionScreen.CloseButton");
         Seconds(1);
         Press("GuiControl.StartGame");
