@@ -21,8 +21,7 @@ public class BossTests : GameTest
         Seconds(4);
         Press("GuiControl.StartGame");
         Race(45);
-        if (overtake) The.boss.transform.position = The.player.transform.position - new Vector3(0f, 0f, 20f);
-        FinishRace();
+        FinishRace(() => The.boss.transform.position = The.player.transform.position + new Vector3(0f, 0f, overtake ? -20f : 20f));
     }
 
     [Fact]

@@ -88,11 +88,13 @@ public abstract class GameTest : IDisposable
         Press("GuiControl.StartGame");
     }
 
-    /// <summary>Carries the player to the last piece before the finish line and races it to the end.</summary>
-    protected static void FinishRace()
+    /// <summary>Carries the player to the last piece before the finish line (the rivals placed after it)
+    /// and races it to the end.</summary>
+    protected static void FinishRace(Action placeRivals = null)
     {
         float finish = Var.levelCompleteDistance + Var.levelDistanceStart;
         The.player.transform.position = new Vector3(0f, 0.5f, finish - 30f);
+        placeRivals?.Invoke();
         Race(30);
     }
 
