@@ -114,6 +114,13 @@ public static class GameScene
         GameObject ui = Root("GuiControl", build);
         Add<Canvas>(ui);
         Menus(ui.transform);
+        var store = ui.GetComponentInChildren<StoreScreen>(true);
+        store.regularOffers = data.offers; store.removeAdsOffer = data.removeAds; store.dailyOffers = data.daily;
+        ui.GetComponentInChildren<ShopMenu>(true).gemOffers = data.offers;
+        // A button's own image, an image's own button and the card's boat holder, as the editor's prefabs have them.
+        Add<Image>(store.storeCardTemplate.buyWithGemsButton.gameObject);
+        store.storeCardTemplate.boatHolder.SetParent(store.storeCardTemplate.boatContents, false);
+        Add<Button>(ui.GetComponentInChildren<OfferPopup>(true).buttonImage.gameObject);
         var gui = Add<GuiControl>(ui);
         Add<Animator>(ui.GetComponentInChildren<InGameScreen>(true).racePositionText.gameObject);
         Add<CanvasGroup>(gui.loadingScreen);
@@ -132,7 +139,16 @@ public static class GameScene
     /// <summary>The menus, children of GuiControl under the names the game looks up.</summary>
     static void Menus(Transform parent)
     {
-        Menu<MainMenu>(parent, "MainScreen");
+        var main = Menu<MainMenu>(parent, "MainScreen");
+        main.upgradeButtons = new[] { UpgradeType.FlipBoost, UpgradeType.Earnings }.Select(type =>
+        {
+            GameObject go = Obj(type + "Button", main.transform, true);
+            Add<Button>(go); Add<Animator>(go);
+            var button = Add<UpgradeButton>(go);
+            button.type = type;
+            button.freeAdGraphics.SetActive(false);
+            return button;
+        }).ToArray();
         Menu<InGameScreen>(parent, "InGame");
         Menu<GameOverScreen>(parent, "GameOver");
         Menu<StoreScreen>(parent, "Store");
@@ -149,8 +165,9 @@ public static class GameScene
         Menu<BossRaceScreen>(parent, "BossRaceScreen");
         Menu<RateUs>(parent, "RateUs");
         Menu<MenuScreen>(parent, "OfflineCoins");
-        Menu<MenuScreen>(parent, "IntegrationLoading");
-        Menu<MenuScreen>(parent, "ErrorPopup");
+        // The store's blocker and error popup lie over the menu they come from.
+        Menu<MenuScreen>(parent, "IntegrationLoading").closePreviousMenu = false;
+        Menu<MenuScreen>(parent, "ErrorPopup").closePreviousMenu = false;
         Menu<MenuScreen>(parent, "ExitPopup");
     }
 
@@ -172,7 +189,8 @@ public static class GameScene
         public ShipSkin[] skins, racers;
         public ShipSkin leader;
         public MissionData[] easy, medium, hard;
-        public OfferData[] offers;
+        public OfferData[] offers, daily;
+        public OfferData removeAds;
         public BossData[] bosses;
     }
 
@@ -227,7 +245,11 @@ public static class GameScene
         d.easy = new[] { Mission("Easy_Flips", ChallengeType.TotalFlips, 3, 5) };
         d.medium = new[] { Mission("Medium_Finish", ChallengeType.ReachFinishXTimes, 2, 10) };
         d.hard = new[] { Mission("Hard_Win", ChallengeType.Wins, 5, 20) };
-        d.offers = new[] { Offer("Gems100", 100), Offer("Gems500", 500) };
+        d.offers = new[] { Offer("Gems100", 100), Offer("Gems500", 500), Offer("Gems1200", 1200) };
+        d.removeAds = Offer("RemoveAds", 0);
+        d.removeAds.removeAds = true; d.removeAds.consumable = false;
+        d.daily = new[] { Offer("DailyRaft", 0) };
+        d.daily[0].skin = d.skins[3];
 
         var boss = Asset<BossData>("Boss1");
         boss.level = Level("BossLevel", LevelData.Type.Boss, d);

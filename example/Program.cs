@@ -83,15 +83,15 @@ public static class Program
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>One line: game state, open menus, coins, gems, stage, player position and place.</summary>
+    /// <summary>One line: game state, open menus, coins, gems, stage, player position and place, upgrade levels.</summary>
     public static string State()
     {
         var open = MenuScreen.screens == null ? "" : string.Join(",", MenuScreen.screens.Where(m => m && m.open).Select(m => m.name));
         var player = The.player;
         return string.Format(CultureInfo.InvariantCulture,
-            "state={0} over={1} menus=[{2}] coins={3} gems={4} run={5} stage={6} boat={7} z={8:F1} place={9} tutorial={10} tokens={11} bossLevel={12}",
+            "state={0} over={1} menus=[{2}] coins={3} gems={4} run={5} stage={6} boat={7} z={8:F1} place={9} tutorial={10} tokens={11} bossLevel={12} boostLevel={13} earningLevel={14}",
             The.gameLogic ? The.gameLogic.gameState.ToString() : "-", The.gameLogic ? The.gameLogic.gameOverType.ToString() : "-", open,
             Var.totalScore, Var.totalGems, Var.scoreInRun, Var.startingLevel, player && player.currentSkin ? player.currentSkin.name : Var.selectedShipName,
-            player ? player.transform.position.z : 0f, player ? player.racePosition : 0, Var.tutorialCompleted, Var.currentTokens, Var.bossLevel);
+            player ? player.transform.position.z : 0f, player ? player.racePosition : 0, Var.tutorialCompleted, Var.currentTokens, Var.bossLevel, Var.boostLevel, Var.earningLevel);
     }
 }
