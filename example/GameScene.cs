@@ -140,6 +140,7 @@ public static class GameScene
         var missions = Menu<MissionScreen>(parent, "MissionScreen");
         missions.missionTimerText.key = "newMissionsIn";
         missions.missionAvailableText.key = "newMissionsAvailable";
+        missions.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         for (int i = 0; i < 3; i++) missions.missions.Add(Add<MissionObjectUI>(Obj("Mission" + (i + 1), missions.missionHolder, true)));
         Menu<OptionsMenu>(parent, "Options");
         Menu<RewardScreen>(parent, "RewardScreen");

@@ -83,7 +83,7 @@ public static class Program
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>One line: game state, open menus, coins, gems, stage, player position and place.</summary>
+    /// <summary>One line: game state, open menus, coins, gems, stage, player position and place, the missions.</summary>
     public static string State()
     {
         var open = MenuScreen.screens == null ? "" : string.Join(",", MenuScreen.screens.Where(m => m && m.open).Select(m => m.name));
@@ -92,6 +92,8 @@ public static class Program
             "state={0} over={1} menus=[{2}] coins={3} gems={4} run={5} stage={6} boat={7} z={8:F1} place={9} tutorial={10} tokens={11} bossLevel={12}",
             The.gameLogic ? The.gameLogic.gameState.ToString() : "-", The.gameLogic ? The.gameLogic.gameOverType.ToString() : "-", open,
             Var.totalScore, Var.totalGems, Var.scoreInRun, Var.startingLevel, player && player.currentSkin ? player.currentSkin.name : Var.selectedShipName,
-            player ? player.transform.position.z : 0f, player ? player.racePosition : 0, Var.tutorialCompleted, Var.currentTokens, Var.bossLevel);
+            player ? player.transform.position.z : 0f, player ? player.racePosition : 0, Var.tutorialCompleted, Var.currentTokens, Var.bossLevel)
+            + " missions=[" + (The.missionScreen ? string.Join(", ", The.missionScreen.missions.Select(m => string.Format(CultureInfo.InvariantCulture,
+                "{0} {1} bar={2:F2} +{3}{4}", m.challenge, m.completionPercent.text, m.maximumSlider.fillAmount, m.reward, m.complete ? " done" : ""))) : "") + "]";
     }
 }
