@@ -57,6 +57,11 @@ public class Challenges : MonoBehaviour
             return;
         }
         foreach (ShipSkin skin in The.gameLogic.shipSkins) {
+            if (!Var.boughtShips.Contains (skin.name) && skin.challengeValue > 0 &&
+                GetProgress (skin.challengeType) >= skin.challengeValue) {
+                The.gameLogic.UnlockSkin (skin);
+                unlockedShips.Add (skin);
+            }
         }        
     }
 
