@@ -108,7 +108,8 @@ public class GameLogic : MonoBehaviour
         int day = DateTime.Now.DayOfYear;
         if (Var.lastDay != day)
             NewDayDetected();
-        Var.lastDay = day;
+        if (!Var.firstRunInSession) // on a first run OfflineBonus.SetDaysInARow compares with it first
+            Var.lastDay = day;
 
         Var.SaveData();
     }
