@@ -141,6 +141,7 @@ public static class GameScene
         missions.missionTimerText.key = "newMissionsIn";
         missions.missionAvailableText.key = "newMissionsAvailable";
         missions.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        missions.allCompleteEffect.SetActive(false);
         for (int i = 0; i < 3; i++) missions.missions.Add(Add<MissionObjectUI>(Obj("Mission" + (i + 1), missions.missionHolder, true)));
         Menu<OptionsMenu>(parent, "Options");
         Menu<RewardScreen>(parent, "RewardScreen");
