@@ -159,6 +159,8 @@ public static class GameScene
         var missions = Menu<MissionScreen>(parent, "MissionScreen");
         missions.missionTimerText.key = "newMissionsIn";
         missions.missionAvailableText.key = "newMissionsAvailable";
+        missions.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        missions.allCompleteEffect.SetActive(false);
         for (int i = 0; i < 3; i++) missions.missions.Add(Add<MissionObjectUI>(Obj("Mission" + (i + 1), missions.missionHolder, true)));
         Menu<OptionsMenu>(parent, "Options");
         var reward = Menu<RewardScreen>(parent, "RewardScreen");
