@@ -144,13 +144,14 @@ public static class GameScene
         Menu<OptionsMenu>(parent, "Options");
         Menu<RewardScreen>(parent, "RewardScreen");
         Menu<MenuScreen>(parent, "ChallengeCompletePopup");
-        Menu<DuckyPopup>(parent, "SpecialBoatPopup");
+        Menu<DuckyPopup>(parent, "SpecialBoatPopup").closePreviousMenu = false;
         Menu<OfferPopup>(parent, "OfferPopup");
         Menu<BossRaceScreen>(parent, "BossRaceScreen");
         Menu<RateUs>(parent, "RateUs");
         Menu<MenuScreen>(parent, "OfflineCoins");
-        Menu<MenuScreen>(parent, "IntegrationLoading");
-        Menu<MenuScreen>(parent, "ErrorPopup");
+        // The popups, the blocker and the error open over the menu under them.
+        Menu<MenuScreen>(parent, "IntegrationLoading").closePreviousMenu = false;
+        Menu<MenuScreen>(parent, "ErrorPopup").closePreviousMenu = false;
         Menu<MenuScreen>(parent, "ExitPopup");
     }
 
@@ -458,6 +459,7 @@ public static class GameScene
             Component c = child.AddComponent(type);
             if (c is GameSound gs) gs.source = child.AddComponent<AudioSource>();
             if (c is Selectable) child.AddComponent<Animator>();
+            if (c is Button) child.AddComponent<Image>();
             if (c is LocalizedText) child.AddComponent<Text>();
             if (own) Fill(c, child, depth + 1);
             return c;
