@@ -146,7 +146,6 @@ public class DuckyPopup : MenuScreen
         shipSkin.Unlock();
         if (The.gameLogic.gameState == GameState.GameOver)
         {
-            Var.totalScore += Var.scoreInRun;
             Var.scoreInRun = 0;
         }
         else

@@ -227,7 +227,6 @@ public class ShopMenu : MenuScreen
                 Var.tempSelectedShip = The.gameLogic.trySkin;
                 trySkin.tryShip = true;
 
-                Var.totalScore += Var.scoreInRun;
                 Var.scoreInRun = 0;
                 The.gameLogic.trySkin = null;
                 The.gameUI.ShowBlocker("connecting");
