@@ -143,13 +143,13 @@ public static class GameScene
         for (int i = 0; i < 3; i++) missions.missions.Add(Add<MissionObjectUI>(Obj("Mission" + (i + 1), missions.missionHolder, true)));
         Menu<OptionsMenu>(parent, "Options");
         Menu<RewardScreen>(parent, "RewardScreen");
-        Menu<MenuScreen>(parent, "ChallengeCompletePopup");
+        // The popups, the blocker and the error open over the menu under them.
+        Menu<MenuScreen>(parent, "ChallengeCompletePopup").closePreviousMenu = false;
         Menu<DuckyPopup>(parent, "SpecialBoatPopup").closePreviousMenu = false;
         Menu<OfferPopup>(parent, "OfferPopup");
         Menu<BossRaceScreen>(parent, "BossRaceScreen");
         Menu<RateUs>(parent, "RateUs");
         Menu<MenuScreen>(parent, "OfflineCoins");
-        // The popups, the blocker and the error open over the menu under them.
         Menu<MenuScreen>(parent, "IntegrationLoading").closePreviousMenu = false;
         Menu<MenuScreen>(parent, "ErrorPopup").closePreviousMenu = false;
         Menu<MenuScreen>(parent, "ExitPopup");

@@ -471,7 +471,7 @@ public class GameLogic : MonoBehaviour
     }
 
     #region Facebook, Twitter and Instagram
-    public void UseSocial(string webLink, string appLink, bool hasApp, Action<bool> callback = null)
+    public void UseSocial(string webLink, string appLink, bool hasApp, Action<bool> callback)
     {
         if (coinsCollected)
         {
@@ -499,7 +499,7 @@ public class GameLogic : MonoBehaviour
                 Var.SaveSocialFollow(webLink);
             }
 
-            callback?.Invoke(launchedApp);
+            callback.Invoke(launchedApp);
             launchedApp = false;
         });
     }

@@ -605,7 +605,8 @@ public class GameOverScreen : MenuScreen {
 		The.gameUI.ClickFeedback();
 		if(The.gameLogic.coinsCollected) return;
 
-		The.gameLogic.UseSocial(Var.instagramWebLink, Var.instagramAppLink, MobileUtility.CheckInstagram());
+		The.gameUI.skinToUnlock = The.gameLogic.instagramSkin;
+		The.gameLogic.UseSocial(Var.instagramWebLink, Var.instagramAppLink, MobileUtility.CheckInstagram(), The.gameUI.UnlockSkinSocial);
 
 		AnalyticsEvent.SocialShare(UnityEngine.Analytics.ShareType.None, SocialNetwork.Instagram);
 	}
@@ -617,6 +618,8 @@ public class GameOverScreen : MenuScreen {
 		if(The.gameLogic.coinsCollected) return;
 
 		AnalyticsEvent.SocialShare(UnityEngine.Analytics.ShareType.None, SocialNetwork.Facebook);
+		The.gameUI.skinToUnlock = The.gameLogic.facebookSkin;
+		The.gameLogic.UseSocial(Var.facebookWebLink, Var.facebookAppLinkAndroid, false, The.gameUI.UnlockSkinSocial);
 	}
 
 	// Twitter button pushed in game over screen.
@@ -626,7 +629,8 @@ public class GameOverScreen : MenuScreen {
 		if(The.gameLogic.coinsCollected) return;
 
 		AnalyticsEvent.SocialShare(UnityEngine.Analytics.ShareType.None, SocialNetwork.Twitter);
-		The.gameLogic.UseSocial(Var.twitterWebLink, Var.twitterAppLink, MobileUtility.CheckTwitter());
+		The.gameUI.skinToUnlock = The.gameLogic.twitterSkin;
+		The.gameLogic.UseSocial(Var.twitterWebLink, Var.twitterAppLink, MobileUtility.CheckTwitter(), The.gameUI.UnlockSkinSocial);
 	}
 
 	// Leaderboard button pushed in game over screen.
