@@ -355,7 +355,7 @@ public class GameOverScreen : MenuScreen {
 			{
 				SetupBuyBoatButton(skinToBuy);
 			}
-			else if(showAd)
+			else if(showAd && Var.gemsForAdsToday < Var.gemsForAdsDayMax)
 			{
 				gemsForAdText.text = "+" + Var.gemsForAd + " " + (LocalizationManager.Instance? LocalizationManager.Instance.GetLocalizedValue("gems") : "Gems");
 				gemsForAdsButton.gameObject.SetActive(true);
