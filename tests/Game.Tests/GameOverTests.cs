@@ -144,24 +144,25 @@ public class GameOverTests : GameTest
     }
 
     [Fact]
-    public void LeaderboardSignsInThenReportsTheStageAndAWinReportsTheNext()
+    public void LeaderboardSignsInShowsAndThenTheStageIsReportedFromTheMenuAndOnAWin()
     {
         Social.bestScores.Clear();
-        Var.startingLevel = 4;
-        TutorialDone();
-        Boot();
-        Press("MissionScreen.CloseButton");
-        Press("MainMenu.LeaderboardButton");
+        StartRace();
+        EndRace();
+        var (log, output) = (new System.IO.StringWriter(), System.Console.Out);
+        System.Console.SetOut(log);
+        Press("GameOverScreen.LeaderboardButton");
+        System.Console.SetOut(output);
         Assert.True(Var.loggedIn && Social.localUser.authenticated);
+        Assert.Contains("ShowLeaderboardUI", log.ToString());
         Assert.Empty(Social.bestScores);
-        Press("MainMenu.LeaderboardButton");
-        Assert.Equal(4, Social.bestScores[Var.leaderboardAndroid]);
 
-        Seconds(10);
+        Collect();
+        Press("MainMenu.LeaderboardButton");
+        Assert.Equal(1, Social.bestScores[Var.leaderboardAndroid]);
         Press("GuiControl.StartGame");
         EndRace();
-        Assert.Equal(5, Social.bestScores[Var.leaderboardAndroid]);
-        Press("GameOverScreen.LeaderboardButton");
+        Assert.Equal(2, Social.bestScores[Var.leaderboardAndroid]);
     }
 
     [Fact]
