@@ -165,13 +165,13 @@ public static class GameScene
         Menu<OptionsMenu>(parent, "Options");
         var reward = Menu<RewardScreen>(parent, "RewardScreen");
         reward.currencyIcons = new[] { "CoinIcon", "GemIcon" }.Select(n => Add<Image>(Obj(n, reward.currencyRewardsHolder, true))).ToArray();
-        Menu<MenuScreen>(parent, "ChallengeCompletePopup");
-        Menu<DuckyPopup>(parent, "SpecialBoatPopup");
+        // The popups, the blocker and the error open over the menu under them.
+        Menu<MenuScreen>(parent, "ChallengeCompletePopup").closePreviousMenu = false;
+        Menu<DuckyPopup>(parent, "SpecialBoatPopup").closePreviousMenu = false;
         Menu<OfferPopup>(parent, "OfferPopup");
         Menu<BossRaceScreen>(parent, "BossRaceScreen");
         Menu<RateUs>(parent, "RateUs");
         Menu<MenuScreen>(parent, "OfflineCoins");
-        // The store's blocker and error popup lie over the menu they come from.
         Menu<MenuScreen>(parent, "IntegrationLoading").closePreviousMenu = false;
         Menu<MenuScreen>(parent, "ErrorPopup").closePreviousMenu = false;
         Menu<MenuScreen>(parent, "ExitPopup");
@@ -501,6 +501,7 @@ public static class GameScene
             if (c is GameSound gs) gs.source = child.AddComponent<AudioSource>();
             if (c is Selectable) child.AddComponent<Animator>();
             if (c is Image && name.IndexOf("button", StringComparison.OrdinalIgnoreCase) >= 0) child.AddComponent<Button>();
+            if (c is Button) child.AddComponent<Image>();
             if (c is LocalizedText) child.AddComponent<Text>();
             if (own) Fill(c, child, depth + 1);
             return c;
