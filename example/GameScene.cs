@@ -107,7 +107,7 @@ public static class GameScene
         tutorial.tutorialPieceLeft = data.flat; tutorial.tutorialPieceRight = data.flat;
         tutorial.tutorialCoinsL = data.coins; tutorial.tutorialCoinsR = data.coins;
         tutorial.tutorialJump = data.jump; tutorial.tutorialJump2 = data.jump;
-        tutorial.tutorialRamps = data.jump; tutorial.tutorialObstacle = data.flat;
+        tutorial.tutorialRamps = data.ramp; tutorial.tutorialObstacle = data.flat;
         Add<CanvasGroup>(tutorial.tutorialText.gameObject);
 
         Add<OfflineBonus>(Root("OfflineBonus", build));
@@ -190,7 +190,7 @@ public static class GameScene
     class SceneData
     {
         public ResourceManager.Prefabs prefabs = new ResourceManager.Prefabs();
-        public TrackPiece flat, finish, jump, coins, environment;
+        public TrackPiece flat, finish, jump, ramp, coins, environment;
         public LevelData[] normalLevels, bonusLevels;
         public ShipSkin[] skins, racers;
         public ShipSkin leader;
@@ -208,6 +208,11 @@ public static class GameScene
         d.flat = Piece("WaterPiece_Flat", TrackPiece.pieceType.Obstacle);
         d.coins = Piece("WaterPiece_Coins", TrackPiece.pieceType.Obstacle);
         d.jump = Piece("WaterPiece_Jump", TrackPiece.pieceType.Jump);
+        d.prefabs.smallRamp = Ramp("SmallRamp");
+        d.ramp = Piece("WaterPiece_Ramp", TrackPiece.pieceType.Jump);
+        GameObject spawner = Obj("RampSpawner", d.ramp.transform, true);
+        spawner.transform.localPosition = new Vector3(0f, 0f, 20f);
+        Add<RampSpawner>(spawner);
         d.finish = Piece("WaterPiece_Finishline", TrackPiece.pieceType.Finishline);
         d.prefabs.mysteryBox = Add<MysteryBox>(Prefab("MysteryBox"));
         d.finish.mysteryBoxes = new[] { Place(d.prefabs.mysteryBox, d.finish, new Vector3(0f, 0.8f, 6f)) };
@@ -285,7 +290,7 @@ public static class GameScene
         var level = Asset<LevelData>(name);
         level.type = type;
         level.environment = d.environment;
-        level.levelTrackPieces = new[] { d.flat, d.coins, d.jump };
+        level.levelTrackPieces = new[] { d.flat, d.coins, d.jump, d.ramp };
         level.length = 24;
         level.clouds = new Cloud[0];
         level.regularRacers = d.racers;
@@ -344,6 +349,23 @@ public static class GameScene
             Add<TrackPieceCollider>(wave).owner = piece;
         }
         return piece;
+    }
+
+    /// <summary>A jump ramp: a slope 8 units long rising to its pivot at the top, on the ground layer,
+    /// with a 3-unit-high renderer and a launch direction 30 degrees up.</summary>
+    static JumpRamp Ramp(string name)
+    {
+        GameObject go = Prefab(name);
+        go.layer = GroundLayer;
+        go.transform.localRotation = Quaternion.Euler(-20f, 0f, 0f);
+        var box = Add<BoxCollider>(go);
+        box.center = new Vector3(0f, -0.5f, -4f);
+        box.size = new Vector3(6f, 1f, 8f);
+        Add<MeshFilter>(go).sharedMesh = new Mesh { name = name, bounds = new Bounds(new Vector3(0f, -1.5f, -4f), new Vector3(6f, 3f, 8f)) };
+        Add<MeshRenderer>(go);
+        var ramp = Add<JumpRamp>(go);
+        ramp.direction.localRotation = Quaternion.Euler(-10f, 0f, 0f);
+        return ramp;
     }
 
     /// <summary>A copy of an item prefab laid on a piece.</summary>

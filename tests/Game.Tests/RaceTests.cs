@@ -18,7 +18,8 @@ public class RaceTests : GameTest
 
         Race(120);
         Assert.Contains(The.gameLogic.gameOverType, new[] { GameOverType.WinRace, GameOverType.LoseRace });
-        Assert.True(Var.scoreInRun > The.gameLogic.placeBonuses.Min());
+        int place = Mathf.Min(The.player.racePosition, The.gameLogic.placeBonuses.Length);
+        Assert.True(Var.scoreInRun >= The.gameLogic.placeBonuses[place - 1] * Var.GetEarningsMultiplier(Var.earningLevel));
         Assert.Equal(Var.scoreInRun, Var.totalScore);
         Seconds(3);
         Assert.True(The.gameUI.missionScreen.open || The.gameUI.gameOverScreen.open);
@@ -39,6 +40,20 @@ public class RaceTests : GameTest
         Assert.True(Var.scoreInRun >= Var.flipCount * Var.coinsPerFlip);
         Assert.True(The.player.crashed);
         Assert.Equal(GameOverType.Crash, The.gameLogic.gameOverType);
+    }
+
+    [Fact]
+    public void ARampLaunchesTheBoatAndCountsARampJump()
+    {
+        StartRace();
+        Race(2);
+        JumpRamp ramp = The.resources.prefabs.smallRamp;
+        Object.Instantiate(ramp, The.player.transform.position + new Vector3(0f, 0f, 25f), ramp.transform.rotation);
+        Input.SetMouseButton(true);
+        for (int f = 0; f < 180 && !The.player.inAir; f++) Program.Frames(1);
+        Assert.True(The.player.inAir);
+        Assert.True(The.player.body.velocity.y > 5f);
+        Assert.Equal(1, Var.rampJumps);
     }
 
     [Fact]
