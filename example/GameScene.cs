@@ -115,6 +115,8 @@ public static class GameScene
         Add<Canvas>(ui);
         Menus(ui.transform);
         var gui = Add<GuiControl>(ui);
+        ui.GetComponentInChildren<ShopMenu>(true).gemOffers = data.offers;
+        ui.GetComponentInChildren<StoreScreen>(true).regularOffers = data.offers;
         Add<Animator>(ui.GetComponentInChildren<InGameScreen>(true).racePositionText.gameObject);
         Add<CanvasGroup>(gui.loadingScreen);
 
@@ -136,7 +138,9 @@ public static class GameScene
         Menu<InGameScreen>(parent, "InGame");
         Menu<GameOverScreen>(parent, "GameOver");
         Menu<StoreScreen>(parent, "Store");
-        Menu<ShopMenu>(parent, "Shop");
+        var shop = Menu<ShopMenu>(parent, "Shop");
+        Card(shop.smallCardTemplate); Card(shop.bigSkinCard);
+        Button(shop.smallCardTemplate.useButton); Button(shop.useButton); Button(shop.tryButton);
         var missions = Menu<MissionScreen>(parent, "MissionScreen");
         missions.missionTimerText.key = "newMissionsIn";
         missions.missionAvailableText.key = "newMissionsAvailable";
@@ -144,14 +148,25 @@ public static class GameScene
         Menu<OptionsMenu>(parent, "Options");
         Menu<RewardScreen>(parent, "RewardScreen");
         Menu<MenuScreen>(parent, "ChallengeCompletePopup");
-        Menu<DuckyPopup>(parent, "SpecialBoatPopup");
-        Menu<OfferPopup>(parent, "OfferPopup");
+        Card(Menu<DuckyPopup>(parent, "SpecialBoatPopup").shipSkin);
+        Add<Button>(Menu<OfferPopup>(parent, "OfferPopup").buttonImage.gameObject);
         Menu<BossRaceScreen>(parent, "BossRaceScreen");
         Menu<RateUs>(parent, "RateUs");
         Menu<MenuScreen>(parent, "OfflineCoins");
         Menu<MenuScreen>(parent, "IntegrationLoading");
         Menu<MenuScreen>(parent, "ErrorPopup");
         Menu<MenuScreen>(parent, "ExitPopup");
+    }
+
+    /// <summary>A boat card: its canvases and animator, as the card prefab has them.</summary>
+    static void Card(UIShipSkin card)
+    {
+        Add<Canvas>(card.gameObject); Add<CanvasGroup>(card.gameObject); Add<Animator>(card.gameObject);
+    }
+
+    static void Button(GameButton button)
+    {
+        Add<Button>(button.gameObject); Add<Image>(button.gameObject);
     }
 
     static T Menu<T>(Transform parent, string name) where T : MenuScreen

@@ -199,7 +199,7 @@ public class DuckyPopup : MenuScreen
             currentMenu = The.gameUI.gameOverScreen;
             The.gameUI.gameOverScreen.anim.SetTrigger("Open");
         }
-        else if (The.gameLogic.gameState == GameState.NotStarted)
+        else if (The.gameLogic.gameState == GameState.MainMenu)
         {
             if (Var.currentBoss)
             {

@@ -95,9 +95,9 @@ public class UseSkinButton : GameButton {
 			break;
 			case UseSkinButtonType.Social : {
 				switch(skin.challengeType) {
-					case ChallengeType.Instagram : The.gameUI.skinToUnlock = skin; break;
-					case ChallengeType.Facebook : The.gameUI.skinToUnlock = skin; break;
-					case ChallengeType.Twitter : The.gameUI.skinToUnlock = skin; break;
+					case ChallengeType.Instagram : The.gameUI.skinToUnlock = skin; The.gameLogic.UseSocial(Var.instagramWebLink, Var.instagramAppLink, MobileUtility.CheckInstagram(), The.gameUI.UnlockSkinSocial); break;
+					case ChallengeType.Facebook : The.gameUI.skinToUnlock = skin; The.gameLogic.UseSocial(Var.facebookWebLink, Var.facebookAppLinkAndroid, false, The.gameUI.UnlockSkinSocial); break;
+					case ChallengeType.Twitter : The.gameUI.skinToUnlock = skin; The.gameLogic.UseSocial(Var.twitterWebLink, Var.twitterAppLink, MobileUtility.CheckTwitter(), The.gameUI.UnlockSkinSocial); break;
 				}
 
 			}
