@@ -116,7 +116,7 @@ public class ShopTests : GameTest
         FinishRace();
         CollectRun();
         DuckyPopup popup = The.gameUI.specialBoatPopup;
-        Assert.True(popup.open);
+        Assert.True(popup.open && !popup.tryBoat);
         Assert.Equal("Ducky", popup.shipSkin.skin.name);
         Assert.Equal("Jetski4", The.player.currentSkin.name);
 
