@@ -120,10 +120,8 @@ public static class GameScene
         var store = ui.GetComponentInChildren<StoreScreen>(true);
         store.regularOffers = data.offers; store.removeAdsOffer = data.removeAds; store.dailyOffers = data.daily;
         ui.GetComponentInChildren<ShopMenu>(true).gemOffers = data.offers;
-        // A button's own image, an image's own button and the card's boat holder, as the editor's prefabs have them.
-        Add<Image>(store.storeCardTemplate.buyWithGemsButton.gameObject);
+        // The card's boat holder lies in its contents, as the editor's prefab has it.
         store.storeCardTemplate.boatHolder.SetParent(store.storeCardTemplate.boatContents, false);
-        Add<Button>(ui.GetComponentInChildren<OfferPopup>(true).buttonImage.gameObject);
         var gui = Add<GuiControl>(ui);
         Add<Animator>(ui.GetComponentInChildren<InGameScreen>(true).racePositionText.gameObject);
         Add<CanvasGroup>(gui.loadingScreen);
@@ -155,7 +153,9 @@ public static class GameScene
         Menu<InGameScreen>(parent, "InGame");
         Menu<GameOverScreen>(parent, "GameOver");
         Menu<StoreScreen>(parent, "Store");
-        Menu<ShopMenu>(parent, "Shop");
+        var shop = Menu<ShopMenu>(parent, "Shop");
+        Card(shop.smallCardTemplate); Card(shop.bigSkinCard);
+        Button(shop.smallCardTemplate.useButton); Button(shop.useButton); Button(shop.tryButton);
         var missions = Menu<MissionScreen>(parent, "MissionScreen");
         missions.missionTimerText.key = "newMissionsIn";
         missions.missionAvailableText.key = "newMissionsAvailable";
@@ -167,7 +167,9 @@ public static class GameScene
         reward.currencyIcons = new[] { "CoinIcon", "GemIcon" }.Select(n => Add<Image>(Obj(n, reward.currencyRewardsHolder, true))).ToArray();
         // The popups, the blocker and the error open over the menu under them.
         Menu<MenuScreen>(parent, "ChallengeCompletePopup").closePreviousMenu = false;
-        Menu<DuckyPopup>(parent, "SpecialBoatPopup").closePreviousMenu = false;
+        var specialBoatPopup = Menu<DuckyPopup>(parent, "SpecialBoatPopup");
+        specialBoatPopup.closePreviousMenu = false;
+        Card(specialBoatPopup.shipSkin);
         Menu<OfferPopup>(parent, "OfferPopup");
         Menu<BossRaceScreen>(parent, "BossRaceScreen");
         Menu<RateUs>(parent, "RateUs");
@@ -175,6 +177,17 @@ public static class GameScene
         Menu<MenuScreen>(parent, "IntegrationLoading").closePreviousMenu = false;
         Menu<MenuScreen>(parent, "ErrorPopup").closePreviousMenu = false;
         Menu<MenuScreen>(parent, "ExitPopup");
+    }
+
+    /// <summary>A boat card: its canvases and animator, as the card prefab has them.</summary>
+    static void Card(UIShipSkin card)
+    {
+        Add<Canvas>(card.gameObject); Add<CanvasGroup>(card.gameObject); Add<Animator>(card.gameObject);
+    }
+
+    static void Button(GameButton button)
+    {
+        Add<Button>(button.gameObject); Add<Image>(button.gameObject);
     }
 
     static T Menu<T>(Transform parent, string name) where T : MenuScreen
