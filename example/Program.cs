@@ -26,6 +26,9 @@ public static class Program
             try { Run(line); }
             catch (Exception e) { System.Console.WriteLine("error: " + (e.InnerException ?? e).Message); }
         }
+        // Leaving the app pauses it first, as the phone does.
+        Engine.ApplicationPause(true);
+        Frames(1);
     }
 
     /// <summary>Registers the scene and loads it, as Unity does on start.</summary>
@@ -89,7 +92,7 @@ public static class Program
         var open = MenuScreen.screens == null ? "" : string.Join(",", MenuScreen.screens.Where(m => m && m.open).Select(m => m.name));
         var player = The.player;
         return string.Format(CultureInfo.InvariantCulture,
-            "state={0} over={1} menus=[{2}] coins={3} gems={4} run={5} stage={6} boat={7} z={8:F1} place={9} tutorial={10} tokens={11} bossLevel={12} boostLevel={13} earningLevel={14}",
+            "state={0} over={1} menus=[{2}] coins={3:0.##} gems={4} run={5:0.##} stage={6} boat={7} z={8:F1} place={9} tutorial={10} tokens={11} bossLevel={12} boostLevel={13} earningLevel={14}",
             The.gameLogic ? The.gameLogic.gameState.ToString() : "-", The.gameLogic ? The.gameLogic.gameOverType.ToString() : "-", open,
             Var.totalScore, Var.totalGems, Var.scoreInRun, Var.startingLevel, player && player.currentSkin ? player.currentSkin.name : Var.selectedShipName,
             player ? player.transform.position.z : 0f, player ? player.racePosition : 0, Var.tutorialCompleted, Var.currentTokens, Var.bossLevel, Var.boostLevel, Var.earningLevel)
