@@ -60,18 +60,7 @@ namespace UnityEngine
         /// <summary>The collider's box in its transform's space.</summary>
         internal virtual Bounds LocalBox => new Bounds(Vector3.zero, Vector3.one);
         internal bool Live => enabled && !destroyed && gameObject.activeInHierarchy;
-        public Bounds bounds
-        {
-            get
-            {
-                Bounds local = LocalBox;
-                var b = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
-                Vector3 e = local.extents;
-                for (int i = 0; i < 8; i++)
-                    b.Encapsulate(transform.TransformPoint(local.center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
-                return b;
-            }
-        }
+        public Bounds bounds => transform.TransformBounds(LocalBox);
         public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
     }
 
@@ -279,10 +268,11 @@ namespace UnityEngine
                     {
                         if (other.attachedRigidbody == b || ignored.Contains((mine, other))) continue;
                         // Resolved in the other collider's own space, so a tilted box acts as a slope.
-                        if (!mine.bounds.Intersects(other.bounds)) continue;
+                        Bounds a = mine.bounds;
+                        if (!a.Intersects(other.bounds)) continue;
                         Transform ot = other.transform;
                         Bounds box = other.LocalBox;
-                        Vector3 c = ot.InverseTransformPoint(mine.bounds.center), e = mine.bounds.extents, ls = ot.lossyScale;
+                        Vector3 c = ot.InverseTransformPoint(a.center), e = a.extents, ls = ot.lossyScale;
                         Quaternion inv = Quaternion.Inverse(ot.rotation);
                         Vector3 half = Vector3.zero;
                         for (int i = 0; i < 3; i++)

@@ -42,15 +42,7 @@ namespace UnityEngine
             get
             {
                 Mesh mesh = GetComponent<MeshFilter>()?.sharedMesh;
-                if (mesh == null) return new Bounds(transform.position, Vector3.zero);
-                Bounds local = mesh.bounds;
-                var b = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
-                for (int i = 0; i < 8; i++)
-                {
-                    var corner = new Vector3((i & 1) == 0 ? -1f : 1f, (i & 2) == 0 ? -1f : 1f, (i & 4) == 0 ? -1f : 1f);
-                    b.Encapsulate(transform.TransformPoint(local.center + Vector3.Scale(local.extents, corner)));
-                }
-                return b;
+                return mesh == null ? new Bounds(transform.position, Vector3.zero) : transform.TransformBounds(mesh.bounds);
             }
         }
     }
