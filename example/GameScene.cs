@@ -125,8 +125,15 @@ public static class GameScene
         var gui = Add<GuiControl>(ui);
         Add<Animator>(ui.GetComponentInChildren<InGameScreen>(true).racePositionText.gameObject);
         Add<CanvasGroup>(gui.loadingScreen);
+        // The debug menu is hidden until SetupDebugMenu shows it.
+        gui.debugMenu.SetActive(false);
+        Add<DebugMenu>(gui.debugMenu);
 
-        Add<SecretMenu>(Root("SecretMenu", build));
+        var secret = Add<SecretMenu>(Root("SecretMenu", build));
+        secret.secretMenu.SetActive(false);
+        // The build stamp, as the build process writes it: the game assembly's time and this machine.
+        DateTime built = System.IO.File.GetLastWriteTime(typeof(GameLogic).Assembly.Location);
+        secret.versionInfo = new VersionInfo { buildDate = built.ToString("yyyy-MM-dd"), buildTime = built.ToString("HH:mm"), buildDevice = Environment.MachineName, buildCount = 1 };
         Add<AnalyticsInit>(Root("AnalyticsInit", build));
         Add<KetchappPromotionController>(Root("KetchappPromotionController", build));
         Add<Rennotra.Console>(Root("Console", build));
@@ -162,7 +169,8 @@ public static class GameScene
         missions.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         missions.allCompleteEffect.SetActive(false);
         for (int i = 0; i < 3; i++) missions.missions.Add(Add<MissionObjectUI>(Obj("Mission" + (i + 1), missions.missionHolder, true)));
-        Menu<OptionsMenu>(parent, "Options");
+        // The options menu goes back through its own Back (the back button), not the menu order.
+        Menu<OptionsMenu>(parent, "Options").autoOrder = false;
         var reward = Menu<RewardScreen>(parent, "RewardScreen");
         reward.currencyIcons = new[] { "CoinIcon", "GemIcon" }.Select(n => Add<Image>(Obj(n, reward.currencyRewardsHolder, true))).ToArray();
         // The popups, the blocker and the error open over the menu under them.
@@ -176,7 +184,8 @@ public static class GameScene
         Menu<MenuScreen>(parent, "OfflineCoins");
         Menu<MenuScreen>(parent, "IntegrationLoading").closePreviousMenu = false;
         Menu<MenuScreen>(parent, "ErrorPopup").closePreviousMenu = false;
-        Menu<MenuScreen>(parent, "ExitPopup");
+        var exit = Menu<MenuScreen>(parent, "ExitPopup");
+        exit.closePreviousMenu = false; exit.autoOrder = false;
     }
 
     /// <summary>A boat card: its canvases and animator, as the card prefab has them.</summary>

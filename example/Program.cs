@@ -25,6 +25,7 @@ public static class Program
             System.Console.WriteLine("> " + line);
             try { Run(line); }
             catch (Exception e) { System.Console.WriteLine("error: " + (e.InnerException ?? e).Message); }
+            if (Application.quitRequested) break;
         }
         // Leaving the app pauses it first, as the phone does.
         Engine.ApplicationPause(true);
@@ -54,6 +55,7 @@ public static class Program
             case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Frames(1); break;
             case "press": Press(words.Skip(1).ToArray()); break;
             case "console": Rennotra.Console.instance.ExecuteCommand(rest); break;
+            case "text": foreach (var text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => t.name == rest)) System.Console.WriteLine(text.text); break;
             case "state": System.Console.WriteLine(State()); break;
             default: System.Console.WriteLine("unknown command: " + words[0]); break;
         }
@@ -86,16 +88,16 @@ public static class Program
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>One line: game state, open menus, coins, gems, stage, player position and place, upgrade levels, the missions.</summary>
+    /// <summary>One line: game state, open menus, coins, gems, stage, player position and place, upgrade levels, the settings, the missions.</summary>
     public static string State()
     {
         var open = MenuScreen.screens == null ? "" : string.Join(",", MenuScreen.screens.Where(m => m && m.open).Select(m => m.name));
         var player = The.player;
         return string.Format(CultureInfo.InvariantCulture,
-            "state={0} over={1} menus=[{2}] coins={3:0.##} gems={4} run={5:0.##} stage={6} boat={7} z={8:F1} place={9} tutorial={10} tokens={11} bossLevel={12} boostLevel={13} earningLevel={14}",
+            "state={0} over={1} menus=[{2}] coins={3:0.##} gems={4} run={5:0.##} stage={6} boat={7} z={8:F1} place={9} tutorial={10} tokens={11} bossLevel={12} boostLevel={13} earningLevel={14} sound={15} vibration={16} sensitivity={17}",
             The.gameLogic ? The.gameLogic.gameState.ToString() : "-", The.gameLogic ? The.gameLogic.gameOverType.ToString() : "-", open,
             Var.totalScore, Var.totalGems, Var.scoreInRun, Var.startingLevel, player && player.currentSkin ? player.currentSkin.name : Var.selectedShipName,
-            player ? player.transform.position.z : 0f, player ? player.racePosition : 0, Var.tutorialCompleted, Var.currentTokens, Var.bossLevel, Var.boostLevel, Var.earningLevel)
+            player ? player.transform.position.z : 0f, player ? player.racePosition : 0, Var.tutorialCompleted, Var.currentTokens, Var.bossLevel, Var.boostLevel, Var.earningLevel, Audio.enabled, Vibration.isEnabled, Var.controlSensitivity)
             + " missions=[" + (The.missionScreen ? string.Join(", ", The.missionScreen.missions.Select(m => string.Format(CultureInfo.InvariantCulture,
                 "{0} {1} bar={2:F2} +{3}{4}", m.challenge, m.completionPercent.text, m.maximumSlider.fillAmount, m.reward, m.complete ? " done" : ""))) : "") + "]";
     }
