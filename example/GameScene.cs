@@ -170,7 +170,10 @@ public static class GameScene
         missions.allCompleteEffect.SetActive(false);
         for (int i = 0; i < 3; i++) missions.missions.Add(Add<MissionObjectUI>(Obj("Mission" + (i + 1), missions.missionHolder, true)));
         // The options menu goes back through its own Back (the back button), not the menu order.
-        Menu<OptionsMenu>(parent, "Options").autoOrder = false;
+        var options = Menu<OptionsMenu>(parent, "Options");
+        options.autoOrder = false;
+        options.sensitivitySlider.maxValue = 10000f;
+        options.sensitivitySlider.onValueChanged.AddListener(options.SetSensitivity);
         var reward = Menu<RewardScreen>(parent, "RewardScreen");
         reward.currencyIcons = new[] { "CoinIcon", "GemIcon" }.Select(n => Add<Image>(Obj(n, reward.currencyRewardsHolder, true))).ToArray();
         // The popups, the blocker and the error open over the menu under them.
@@ -180,7 +183,8 @@ public static class GameScene
         Card(specialBoatPopup.shipSkin);
         Menu<OfferPopup>(parent, "OfferPopup");
         Menu<BossRaceScreen>(parent, "BossRaceScreen");
-        Menu<RateUs>(parent, "RateUs");
+        var rateUs = Menu<RateUs>(parent, "RateUs");
+        rateUs.stars = Enumerable.Range(0, 5).Select(i => { var star = new RateUs.Star(); Fill(star, rateUs.gameObject); return star; }).ToArray();
         Menu<MenuScreen>(parent, "OfflineCoins");
         Menu<MenuScreen>(parent, "IntegrationLoading").closePreviousMenu = false;
         Menu<MenuScreen>(parent, "ErrorPopup").closePreviousMenu = false;
