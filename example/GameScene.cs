@@ -51,6 +51,10 @@ public static class GameScene
             resourcesPrefab.prefabs = data.prefabs;
             // The prefabs, effects and sound groups the resources point at: blank ones of their types.
             Fill(resourcesPrefab, null, 0, true);
+            // The front wave's three systems; the pawn stops them and destroys the effect itself.
+            FrontWaveEffect wave = resourcesPrefab.effects.frontWave;
+            wave.particleSystems = new[] { wave.leftParticles, wave.rightParticles, wave.middleParticles };
+            wave.destroy = GameEffect.DestroyType.Manually;
         }
 
         GameObject logic = Root("GameLogic", build);
@@ -75,6 +79,13 @@ public static class GameScene
 
         Add<Sound>(Root("Sound", build));
 
+        // The music: a looping clip (blank) on the AudioSource beside GameMusic.
+        GameObject musicObject = Root("Music", build);
+        var music = Add<AudioSource>(musicObject);
+        music.loop = true;
+        music.clip = new AudioClip { name = "Music" };
+        Add<GameMusic>(musicObject);
+
         var backgroundObject = Root("Background", build);
         var background = Add<Background>(backgroundObject);
 
@@ -88,6 +99,7 @@ public static class GameScene
 
         GameObject worldObject = Root("World", build);
         var world = Add<World>(worldObject);
+        Add<CurvedWorld>(worldObject);
         world.normalLevels = data.normalLevels;
         world.highWallLevels = data.normalLevels;
         world.bonusLevels = data.bonusLevels;
@@ -142,6 +154,7 @@ public static class GameScene
         Add<StandaloneInputModuleV2>(events);
 
         foreach (GameObject go in build) go.SetActive(true);
+        music.Play(); // the music's AudioSource plays on awake
     }
 
     /// <summary>The menus, children of GuiControl under the names the game looks up.</summary>
@@ -237,21 +250,39 @@ public static class GameScene
         d.prefabs.smallRamp = Ramp("SmallRamp");
         d.ramp = Piece("WaterPiece_Ramp", TrackPiece.pieceType.Jump);
         GameObject spawner = Obj("RampSpawner", d.ramp.transform, true);
+        // The spawner gives the ramp its place and slope.
         spawner.transform.localPosition = new Vector3(0f, 0f, 20f);
+        spawner.transform.localRotation = d.prefabs.smallRamp.transform.localRotation;
         Add<RampSpawner>(spawner);
         d.finish = Piece("WaterPiece_Finishline", TrackPiece.pieceType.Finishline);
         d.prefabs.mysteryBox = Add<MysteryBox>(Prefab("MysteryBox"));
-        d.finish.mysteryBoxes = new[] { Place(d.prefabs.mysteryBox, d.finish, new Vector3(0f, 0.8f, 6f)) };
+        d.finish.mysteryBoxes = new[] { Place(d.prefabs.mysteryBox, d.finish.transform, new Vector3(0f, 0.8f, 6f)) };
         GameObject line = Obj("FinishLine", d.finish.transform, true);
         line.transform.localPosition = new Vector3(0f, 0f, 14f);
         Add<FinishLine>(line);
-        for (int i = 0; i < 5; i++) Place(d.prefabs.coin, d.coins, new Vector3(0f, 0.8f, 4f + 4f * i));
-        Place(d.prefabs.gem, d.coins, new Vector3(0f, 0.8f, 24f));
+        // The finish tape: a line between the two posts.
+        Transform[] posts = { Obj("PostLeft", line.transform, true).transform, Obj("PostRight", line.transform, true).transform };
+        posts[0].localPosition = new Vector3(-Var.trackWidth / 2f, 3f, 0f);
+        posts[1].localPosition = new Vector3(Var.trackWidth / 2f, 3f, 0f);
+        GameObject tape = Obj("Tape", line.transform, true);
+        Add<LineRenderer>(tape);
+        Add<DynamicLine>(tape).points = posts;
+        // The coins piece's coins are laid under their CoinSpawner.
+        Transform coins = Add<CoinSpawner>(Obj("Coins", d.coins.transform, true)).transform;
+        for (int i = 0; i < 5; i++) Place(d.prefabs.coin, coins, new Vector3(0f, 0.8f, 4f + 4f * i));
+        Place(d.prefabs.gem, coins, new Vector3(0f, 0.8f, 24f));
         d.environment = Piece("Environment", TrackPiece.pieceType.Obstacle);
         d.environment.usageType = TrackPiece.UsageType.Environment;
         d.environment.isWater = false;
         d.environment.gameObject.layer = TrackLayer;
         d.environment.meshCollider.enabled = false;
+        // The shore beside the track: its details rise as the camera nears; one of three trees, and
+        // all buoys but one.
+        var segment = Add<TrackSegment>(d.environment.gameObject);
+        segment.endPoint = d.environment.endPoint;
+        GameObject trees = Obj("Trees", segment.detailHolder, true), buoys = Obj("Buoys", segment.detailHolder, true);
+        Add<SpawnRandomObjects>(trees).prefabList = Decor(trees.transform, "Tree");
+        Add<SpawnRandomObjectsButOne>(buoys).prefabList = Decor(buoys.transform, "Buoy");
 
         d.skins = new[]
         {
@@ -280,6 +311,9 @@ public static class GameScene
         d.prefabs.player = PawnBody<PlayerControl>(player);
         d.prefabs.player.baseFastSpeed = 40f;
         d.prefabs.bot = PawnBody<BotBoat>(Prefab("BotBoat"));
+        // The bot's place above it is a 3D text that faces the camera.
+        Add<MeshRenderer>(d.prefabs.bot.positionText.gameObject);
+        Add<Billboard>(d.prefabs.bot.positionText.gameObject).rotateOn = Billboard.RotationMethod.WillRenderObject;
         d.prefabs.boss = PawnBody<Boss>(Prefab("Boss"));
 
         d.easy = new[] { Mission("Easy_Flips", ChallengeType.TotalFlips, 3, 5) };
@@ -350,7 +384,8 @@ public static class GameScene
     }
 
     /// <summary>A track piece: a water surface 28 units long at y = 0 (its collider, on the water layer),
-    /// and its end point. A jump piece has a wave: a slope on the water layer that boats ride up and off.</summary>
+    /// and its end point. A jump piece has a wave: a slope on the water layer that boats ride up and off,
+    /// between banks.</summary>
     static TrackPiece Piece(string name, TrackPiece.pieceType type)
     {
         GameObject go = Prefab(name);
@@ -373,6 +408,15 @@ public static class GameScene
             wave.transform.localRotation = Quaternion.Euler(-20f, 0f, 0f);
             Add<BoxCollider>(wave).size = new Vector3(Var.trackWidth, 1f, 10f);
             Add<TrackPieceCollider>(wave).owner = piece;
+            // The wave's banks: side colliders just outside the track's width (the pawns keep within it).
+            foreach (float side in new[] { -1f, 1f })
+            {
+                GameObject bank = Obj(side < 0 ? "SideLeft" : "SideRight", go.transform, true);
+                bank.layer = TrackLayer;
+                bank.transform.localPosition = new Vector3(side * (Var.trackWidth / 2f + 1.5f), 0.5f, Var.tileLength / 2f);
+                Add<BoxCollider>(bank).size = new Vector3(1f, 3f, Var.tileLength);
+                Add<TrackPieceCollider>(bank).owner = piece;
+            }
         }
         return piece;
     }
@@ -394,10 +438,14 @@ public static class GameScene
         return ramp;
     }
 
+    /// <summary>Three decor objects of a kind under the spawner that picks among them.</summary>
+    static List<GameObject> Decor(Transform spawner, string kind) =>
+        Enumerable.Range(1, 3).Select(i => Obj(kind + i, spawner, true)).ToList();
+
     /// <summary>A copy of an item prefab laid on a piece.</summary>
-    static T Place<T>(T prefab, TrackPiece piece, Vector3 position) where T : Component
+    static T Place<T>(T prefab, Transform parent, Vector3 position) where T : Component
     {
-        T item = UnityEngine.Object.Instantiate(prefab, piece.transform);
+        T item = UnityEngine.Object.Instantiate(prefab, parent);
         item.transform.localPosition = position;
         item.name = prefab.name;
         return item;
@@ -419,6 +467,7 @@ public static class GameScene
         skin.challengeType = challenge;
         skin.challengeValue = value;
         skin.canTry = power != BoatPower.Type.None;
+        Add<JiggleObject>(Obj("Flag", skin.graphicsCenter, true));
         if (power != BoatPower.Type.None) skin.powers.Add(new BoatPower { type = power, value = 1 });
         return skin;
     }

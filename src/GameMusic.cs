@@ -20,6 +20,7 @@ public class GameMusic : MonoBehaviour
 
     void Start()
     {
+        if (!source) source = GetComponent<AudioSource>();
         SetVolume(volume);
         current = this;
     }
@@ -31,7 +32,7 @@ public class GameMusic : MonoBehaviour
 	
     void Update()
     {
-        // source is not assigned in this class, so it has to be set before the first Update runs.
+        // source is the AudioSource beside it unless one was set before Start.
         source.volume = volume * fade * Rennotra.Prefs.musicVolume;
     }
 

@@ -231,6 +231,7 @@ namespace UnityEngine
             RunTimed();
             onUpdate?.Invoke();
             Each("LateUpdate", b => b.started);
+            Camera.Render();
             RunCoroutines("end");
             EndOfFrame();
         }

@@ -141,8 +141,24 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The camera rendering at the moment: nothing renders here, so none.</summary>
-        public static Camera current => null;
+        /// <summary>The camera rendering at the moment: set only during the frame's render pass.</summary>
+        public static Camera current { get; private set; }
+
+        /// <summary>The frame's render pass, after LateUpdate: nothing is drawn, but while each active camera is
+        /// current, the behaviours on objects with an enabled renderer get OnWillRenderObject (no culling).</summary>
+        internal static void Render()
+        {
+            cameras.RemoveAll(c => c.destroyed);
+            var listeners = Engine.behaviours.Where(b => b is MonoBehaviour && Engine.Method(b.GetType(), "OnWillRenderObject") != null).ToArray();
+            foreach (Camera camera in listeners.Length == 0 ? new Camera[0] : cameras.Where(c => c.isActiveAndEnabled).ToArray())
+            {
+                current = camera;
+                foreach (Behaviour b in listeners)
+                    if (!b.destroyed && b.isActiveAndEnabled && b.GetComponent<Renderer>() is Renderer r && r.enabled)
+                        Engine.Call(b, "OnWillRenderObject", null);
+            }
+            current = null;
+        }
 
         public Rect pixelRect
         {
