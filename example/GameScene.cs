@@ -119,6 +119,13 @@ public static class GameScene
         Menus(ui.transform);
         var store = ui.GetComponentInChildren<StoreScreen>(true);
         store.regularOffers = data.offers; store.removeAdsOffer = data.removeAds; store.dailyOffers = data.daily;
+        // The store's daily strip is the list that scrolls in one line and settles on one element (its
+        // pages, two as its page icons count): InfiniScrollRect's layout. The shop's list is a grid the
+        // shop lays out itself, and the card lists are rebuilt on every opening, after its Start.
+        var dailyPages = (RectTransform)Obj("Content", store.dailyScrollRect.transform, true).transform;
+        store.dailyScrollRect.content = dailyPages;
+        Obj("Page1", dailyPages, true); Obj("Page2", dailyPages, true);
+        dailyPages.gameObject.AddComponent<InfiniScrollRect>();
         ui.GetComponentInChildren<ShopMenu>(true).gemOffers = data.offers;
         // The card's boat holder lies in its contents, as the editor's prefab has it.
         store.storeCardTemplate.boatHolder.SetParent(store.storeCardTemplate.boatContents, false);
