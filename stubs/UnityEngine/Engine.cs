@@ -1,7 +1,7 @@
 // Stand-in for Unity's player loop: the host calls Engine.Step(seconds) for each frame. It runs
 // Awake/OnEnable/Start/FixedUpdate/Update/LateUpdate/OnDisable/OnDestroy by name, coroutines,
-// Invoke, timed calls, the physics step, frame hooks (LeanTween) and the destroy queue, on a
-// simulated clock that Time reads.
+// Invoke, timed calls, the physics step, frame hooks (LeanTween), the UI meshes and the destroy
+// queue, on a simulated clock that Time reads.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -210,7 +210,7 @@ namespace UnityEngine
                 }
         }
 
-        /// <summary>One frame of the given length: fixed steps, Start, Update, coroutines, LateUpdate, end of frame.</summary>
+        /// <summary>One frame of the given length: fixed steps, Start, Update, coroutines, LateUpdate, UI meshes, end of frame.</summary>
         public static void Step(float seconds)
         {
             Time.BeginFrame(seconds);
@@ -231,6 +231,7 @@ namespace UnityEngine
             RunTimed();
             onUpdate?.Invoke();
             Each("LateUpdate", b => b.started);
+            UI.Graphic.RebuildDirty();
             RunCoroutines("end");
             EndOfFrame();
         }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's rendering types, as state only (nothing is drawn): Renderer and its kinds,
-// Material, Shader, Texture, Sprite, Mesh, MeshFilter, Camera (a plain perspective projection on
-// Screen.width x Screen.height), Light, Canvas, CanvasGroup, TextMesh, RenderSettings,
+// Material, Shader, Texture, Sprite, Mesh, MeshFilter, CanvasRenderer, Camera (a plain perspective
+// projection on Screen.width x Screen.height), Light, Canvas, CanvasGroup, TextMesh, RenderSettings,
 // StaticBatchingUtility and Gizmos (no-ops), and UnityEngine.Sprites.DataUtility.
 using System;
 using System.Collections.Generic;
@@ -112,6 +112,15 @@ namespace UnityEngine
     public class Mesh : Object
     {
         public Bounds bounds;
+        public Vector3[] vertices = new Vector3[0];
+    }
+
+    /// <summary>Holds the mesh a UI graphic built (nothing draws it).</summary>
+    public class CanvasRenderer : Component
+    {
+        Mesh mesh;
+        public void SetMesh(Mesh mesh) => this.mesh = mesh;
+        public Mesh GetMesh() => mesh;
     }
 
     public class MeshFilter : Component

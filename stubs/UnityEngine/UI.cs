@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine.UI (uGUI): Graphic, Image, RawImage, Text, InputField, Selectable,
 // Button, Toggle, Slider, ScrollRect, layout groups and VertexHelper, as state only: nothing is
-// drawn, laid out or scrolled, and nothing calls OnPopulateMesh. Button.onClick, Toggle.isOn and
-// Slider.value notify their listeners as in Unity. Also RectOffset and TextAnchor (UnityEngine).
+// drawn, laid out or scrolled. A graphic dirtied (on enable) builds its mesh after LateUpdate, as
+// Unity's canvas update does: OnPopulateMesh into a VertexHelper, then into its CanvasRenderer.
+// Button.onClick, Toggle.isOn and Slider.value notify their listeners as in Unity. Also RectOffset
+// and TextAnchor (UnityEngine).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -22,8 +24,10 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(CanvasRenderer))]
     public abstract class Graphic : UIBehaviour
     {
+        static readonly List<Graphic> dirty = new List<Graphic>();
         [SerializeField] protected Color m_Color = Color.white;
         public Material material;
         public bool raycastTarget = true;
@@ -32,6 +36,26 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>();
         public Rect GetPixelAdjustedRect() => rectTransform.rect;
+        public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>();
+
+        protected override void OnEnable() => SetVerticesDirty();
+        public virtual void SetVerticesDirty() { if (IsActive() && !dirty.Contains(this)) dirty.Add(this); }
+
+        /// <summary>The canvas update before drawing: each dirtied graphic still active builds its mesh.</summary>
+        internal static void RebuildDirty()
+        {
+            foreach (Graphic g in dirty.ToArray()) if (g != null && g.IsActive()) g.UpdateGeometry();
+            dirty.Clear();
+        }
+
+        protected virtual void UpdateGeometry()
+        {
+            var vh = new VertexHelper();
+            OnPopulateMesh(vh);
+            var mesh = new Mesh();
+            vh.FillMesh(mesh);
+            canvasRenderer.SetMesh(mesh);
+        }
 
         /// <summary>Unity's default: one quad over the rect in this graphic's colour.</summary>
         protected virtual void OnPopulateMesh(VertexHelper vh)
@@ -219,5 +243,6 @@ namespace UnityEngine.UI
         public void AddVert(Vector3 position, Color32 color, Vector2 uv0) => vertices.Add(new UIVertex { position = position, color = color, uv0 = uv0 });
         public void AddTriangle(int idx0, int idx1, int idx2) { indices.Add(idx0); indices.Add(idx1); indices.Add(idx2); }
         public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = vertices[i];
+        public void FillMesh(Mesh mesh) => mesh.vertices = vertices.ConvertAll(v => v.position).ToArray();
     }
 }
