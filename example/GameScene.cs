@@ -116,6 +116,8 @@ public static class GameScene
 
         GameObject ui = Root("GuiControl", build);
         Add<Canvas>(ui);
+        // A screen canvas spans the screen.
+        ((RectTransform)ui.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         Menus(ui.transform);
         var store = ui.GetComponentInChildren<StoreScreen>(true);
         store.regularOffers = data.offers; store.removeAdsOffer = data.removeAds; store.dailyOffers = data.daily;
@@ -157,7 +159,14 @@ public static class GameScene
             button.freeAdGraphics.SetActive(false);
             return button;
         }).ToArray();
-        Menu<InGameScreen>(parent, "InGame");
+        // The coin-add effect is the in-game menu's template (copied beside it), which its own
+        // WorldToCanvasRect holds over the position the effect feeds it (the player's).
+        var inGame = Menu<InGameScreen>(parent, "InGame");
+        CoinAddEffect coinAdd = inGame.coinAddEffect;
+        coinAdd.transform.SetParent(inGame.transform, false);
+        UnityEngine.Object.DestroyImmediate(coinAdd.worldToCanvasRect.gameObject);
+        coinAdd.worldToCanvasRect = coinAdd.gameObject.AddComponent<WorldToCanvasRect>();
+        coinAdd.worldToCanvasRect.followType = WorldToCanvasRect.FollowType.Vector3;
         Menu<GameOverScreen>(parent, "GameOver");
         Menu<StoreScreen>(parent, "Store");
         var shop = Menu<ShopMenu>(parent, "Shop");

@@ -1,0 +1,19 @@
+// Interface helpers that the scene attaches: the coin-add effect held over the player.
+using UnityEngine;
+using Xunit;
+
+public class InterfaceHelperTests : GameTest
+{
+    [Fact]
+    public void TheCoinAddEffectShowsOverThePlayer()
+    {
+        StartRace();
+        InGameScreen screen = The.gameUI.inGameScreen;
+        for (int f = 0; f < 60 * 30 && !screen.currentCoinAddEffect; f++) Race(1f / 60f);
+        Seconds(0.5f);
+        // The player's place on the 1080 x 1920 canvas, from the centre (the effect lags it by a physics step).
+        Vector3 player = Camera.main.WorldToViewportPoint(The.player.transform.position);
+        var onCanvas = new Vector2((player.x - 0.5f) * Screen.width, (player.y - 0.5f) * Screen.height);
+        Assert.InRange(Vector2.Distance(((RectTransform)screen.currentCoinAddEffect.transform).anchoredPosition, onCanvas), 0f, 40f);
+    }
+}
