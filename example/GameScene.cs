@@ -177,7 +177,18 @@ public static class GameScene
         missions.missionAvailableText.key = "newMissionsAvailable";
         missions.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         missions.allCompleteEffect.SetActive(false);
-        for (int i = 0; i < 3; i++) missions.missions.Add(Add<MissionObjectUI>(Obj("Mission" + (i + 1), missions.missionHolder, true)));
+        for (int i = 0; i < 3; i++)
+        {
+            // A row's frame is a skewed image; its bar carries a FillBar over the bar's fill image.
+            var mission = Obj("Mission" + (i + 1), missions.missionHolder, true).AddComponent<MissionObjectUI>();
+            var frame = Add<UIExtensions.ImageExtended>(Obj("frame", mission.transform, true));
+            frame.skew = new Vector2(10f, 0f);
+            mission.frame = frame;
+            Fill(mission);
+            var bar = mission.fillBar.AddComponent<Rennotra.UI.FillBar>();
+            bar.holderRect = mission.distanceFillArea; bar.fillImage = mission.maximumSlider;
+            missions.missions.Add(mission);
+        }
         // The options menu goes back through its own Back (the back button), not the menu order.
         var options = Menu<OptionsMenu>(parent, "Options");
         options.autoOrder = false;

@@ -1,9 +1,31 @@
-// Interface helpers that the scene attaches: the coin-add effect held over the player.
+// Interface helpers that the scene attaches: the mission bar's FillBar, the skewed mission frame
+// and the coin-add effect held over the player.
 using UnityEngine;
 using Xunit;
 
 public class InterfaceHelperTests : GameTest
 {
+    static MissionObjectUI Mission => The.gameUI.missionScreen.missions[0];
+
+    [Fact]
+    public void AMissionBarsFillBarFillsTheBarsImage()
+    {
+        TutorialDone();
+        Boot();
+        Mission.fillBar.GetComponent<Rennotra.UI.FillBar>().SetValue(0.25f);
+        Assert.Equal(0.25f, Mission.maximumSlider.fillAmount);
+    }
+
+    [Fact]
+    public void AMissionFrameIsDrawnAsASkewedQuad()
+    {
+        TutorialDone();
+        Boot();
+        // The frame is 100 x 100 about its centre, skewed 10 sideways: the top edge right, the bottom left.
+        Vector3[] quad = { new Vector3(-60f, -50f), new Vector3(-40f, 50f), new Vector3(60f, 50f), new Vector3(40f, -50f) };
+        Assert.Equal(quad, Mission.frame.canvasRenderer.GetMesh().vertices);
+    }
+
     [Fact]
     public void TheCoinAddEffectShowsOverThePlayer()
     {
