@@ -127,6 +127,8 @@ public static class GameScene
         var gui = Add<GuiControl>(ui);
         Add<Animator>(ui.GetComponentInChildren<InGameScreen>(true).racePositionText.gameObject);
         Add<CanvasGroup>(gui.loadingScreen);
+        // The blocker catches touches and draws nothing.
+        Add<EmptyUIRect>(gui.interactivityBlocker);
         // The debug menu is hidden until SetupDebugMenu shows it.
         gui.debugMenu.SetActive(false);
         Add<DebugMenu>(gui.debugMenu);
@@ -172,6 +174,11 @@ public static class GameScene
         var shop = Menu<ShopMenu>(parent, "Shop");
         Card(shop.smallCardTemplate); Card(shop.bigSkinCard);
         Button(shop.smallCardTemplate.useButton); Button(shop.useButton); Button(shop.tryButton);
+        // The shop's tiled pattern behind it.
+        GameObject pattern = Obj("Background", shop.transform, true);
+        pattern.transform.SetAsFirstSibling();
+        Add<RawImage>(pattern).uvRect = new Rect(0f, 0f, 1f, 10f);
+        Add<ImageTiler>(pattern);
         var missions = Menu<MissionScreen>(parent, "MissionScreen");
         missions.missionTimerText.key = "newMissionsIn";
         missions.missionAvailableText.key = "newMissionsAvailable";

@@ -1,6 +1,7 @@
-// Interface helpers that the scene attaches: the mission bar's FillBar, the skewed mission frame
-// and the coin-add effect held over the player.
+// Interface helpers that the scene attaches: the mission bar's FillBar, the skewed mission frame,
+// the shop's tiled background and the coin-add effect held over the player.
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class InterfaceHelperTests : GameTest
@@ -24,6 +25,17 @@ public class InterfaceHelperTests : GameTest
         // The frame is 100 x 100 about its centre, skewed 10 sideways: the top edge right, the bottom left.
         Vector3[] quad = { new Vector3(-60f, -50f), new Vector3(-40f, 50f), new Vector3(60f, 50f), new Vector3(40f, -50f) };
         Assert.Equal(quad, Mission.frame.canvasRenderer.GetMesh().vertices);
+    }
+
+    [Fact]
+    public void TheShopsPatternKeepsSquareTilesOnTheScreen()
+    {
+        TutorialDone();
+        Boot();
+        Press("MissionScreen.CloseButton");
+        Press("MainMenu.OpenShopButton");
+        // Ten tiles up a 1080 x 1920 screen make 10 * 1080 / 1920 = 5.6, so six across.
+        Assert.Equal(6f, The.gameUI.shopMenu.GetComponentInChildren<RawImage>().uvRect.width);
     }
 
     [Fact]
