@@ -110,7 +110,7 @@ public static class GameScene
         tutorial.tutorialRamps = data.ramp; tutorial.tutorialObstacle = data.flat;
         Add<CanvasGroup>(tutorial.tutorialText.gameObject);
 
-        Add<OfflineBonus>(Root("OfflineBonus", build));
+        var offline = Add<OfflineBonus>(Root("OfflineBonus", build));
         Add<Challenges>(Root("Challenges", build));
         Add<Purchaser>(Root("Purchaser", build));
 
@@ -124,6 +124,7 @@ public static class GameScene
         ui.GetComponentInChildren<ShopMenu>(true).gemOffers = data.offers;
         // The card's boat holder lies in its contents, as the editor's prefab has it.
         store.storeCardTemplate.boatHolder.SetParent(store.storeCardTemplate.boatContents, false);
+        WatchAd(store.storeCardTemplate.watchAdButton, offline.doublePointsButton);
         var gui = Add<GuiControl>(ui);
         Add<Animator>(ui.GetComponentInChildren<InGameScreen>(true).racePositionText.gameObject);
         Add<CanvasGroup>(gui.loadingScreen);
@@ -144,6 +145,9 @@ public static class GameScene
         GameObject events = Root("EventSystem", build);
         Add<EventSystem>(events);
         Add<StandaloneInputModuleV2>(events);
+        // The items that races spawn, copied once at start so that their first use does not stall.
+        Add<AssetPreloader>(Root("AssetPreloader", build)).prefabs =
+            new[] { data.prefabs.coin.gameObject, data.prefabs.gem.gameObject, data.prefabs.mysteryBox.gameObject };
 
         foreach (GameObject go in build) go.SetActive(true);
     }
@@ -169,16 +173,17 @@ public static class GameScene
         UnityEngine.Object.DestroyImmediate(coinAdd.worldToCanvasRect.gameObject);
         coinAdd.worldToCanvasRect = coinAdd.gameObject.AddComponent<WorldToCanvasRect>();
         coinAdd.worldToCanvasRect.followType = WorldToCanvasRect.FollowType.Vector3;
-        Menu<GameOverScreen>(parent, "GameOver");
+        var gameOver = Menu<GameOverScreen>(parent, "GameOver");
         Menu<StoreScreen>(parent, "Store");
         var shop = Menu<ShopMenu>(parent, "Shop");
         Card(shop.smallCardTemplate); Card(shop.bigSkinCard);
         Button(shop.smallCardTemplate.useButton); Button(shop.useButton); Button(shop.tryButton);
-        // The shop's tiled pattern behind it.
+        // The shop's tiled pattern behind it, and its boat view.
         GameObject pattern = Obj("Background", shop.transform, true);
         pattern.transform.SetAsFirstSibling();
         Add<RawImage>(pattern).uvRect = new Rect(0f, 0f, 1f, 10f);
         Add<ImageTiler>(pattern);
+        BoatView(shop, shop.shipCanvasGroup);
         var missions = Menu<MissionScreen>(parent, "MissionScreen");
         missions.missionTimerText.key = "newMissionsIn";
         missions.missionAvailableText.key = "newMissionsAvailable";
@@ -208,6 +213,8 @@ public static class GameScene
         var specialBoatPopup = Menu<DuckyPopup>(parent, "SpecialBoatPopup");
         specialBoatPopup.closePreviousMenu = false;
         Card(specialBoatPopup.shipSkin);
+        BoatView(specialBoatPopup);
+        WatchAd(gameOver.doubleButton, gameOver.gemsForAdsButton, gameOver.tryBoatButton, reward.doubleButton, specialBoatPopup.tryButton, shop.tryButton);
         Menu<OfferPopup>(parent, "OfferPopup");
         Menu<BossRaceScreen>(parent, "BossRaceScreen");
         var rateUs = Menu<RateUs>(parent, "RateUs");
@@ -223,6 +230,23 @@ public static class GameScene
     static void Card(UIShipSkin card)
     {
         Add<Canvas>(card.gameObject); Add<CanvasGroup>(card.gameObject); Add<Animator>(card.gameObject);
+    }
+
+    /// <summary>A menu's boat view: a camera drawn into its rect, and a 3D model that fades with the menu.</summary>
+    static void BoatView(MenuScreen menu, params CanvasGroup[] groups)
+    {
+        GameObject view = Obj("BoatView", menu.transform, true);
+        Add<UICameraRect>(view);
+        var model = Add<UI3DModel>(Obj("Model", view.transform, true));
+        model.canvasGroups = groups.Prepend(menu.GetComponent<CanvasGroup>()).ToArray();
+        model.renderers = new[] { Add<MeshRenderer>(model.gameObject) };
+        model.renderers[0].sharedMaterial = new Material { name = "Model" };
+    }
+
+    /// <summary>Ad buttons show their "watch ad" label.</summary>
+    static void WatchAd(params Component[] buttons)
+    {
+        foreach (Component button in buttons) Add<WatchAdButton>(button.gameObject);
     }
 
     static void Button(GameButton button)
