@@ -122,12 +122,14 @@ public static class GameScene
         tutorial.tutorialRamps = data.ramp; tutorial.tutorialObstacle = data.flat;
         Add<CanvasGroup>(tutorial.tutorialText.gameObject);
 
-        Add<OfflineBonus>(Root("OfflineBonus", build));
+        var offline = Add<OfflineBonus>(Root("OfflineBonus", build));
         Add<Challenges>(Root("Challenges", build));
         Add<Purchaser>(Root("Purchaser", build));
 
         GameObject ui = Root("GuiControl", build);
         Add<Canvas>(ui);
+        // A screen canvas spans the screen.
+        ((RectTransform)ui.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         Menus(ui.transform);
         var store = ui.GetComponentInChildren<StoreScreen>(true);
         store.regularOffers = data.offers; store.removeAdsOffer = data.removeAds; store.dailyOffers = data.daily;
@@ -141,9 +143,12 @@ public static class GameScene
         ui.GetComponentInChildren<ShopMenu>(true).gemOffers = data.offers;
         // The card's boat holder lies in its contents, as the editor's prefab has it.
         store.storeCardTemplate.boatHolder.SetParent(store.storeCardTemplate.boatContents, false);
+        WatchAd(store.storeCardTemplate.watchAdButton, offline.doublePointsButton);
         var gui = Add<GuiControl>(ui);
         Add<Animator>(ui.GetComponentInChildren<InGameScreen>(true).racePositionText.gameObject);
         Add<CanvasGroup>(gui.loadingScreen);
+        // The blocker catches touches and draws nothing.
+        Add<EmptyUIRect>(gui.interactivityBlocker);
         // The debug menu is hidden until SetupDebugMenu shows it.
         gui.debugMenu.SetActive(false);
         Add<DebugMenu>(gui.debugMenu);
@@ -159,6 +164,9 @@ public static class GameScene
         GameObject events = Root("EventSystem", build);
         Add<EventSystem>(events);
         Add<StandaloneInputModuleV2>(events);
+        // The items that races spawn, copied once at start so that their first use does not stall.
+        Add<AssetPreloader>(Root("AssetPreloader", build)).prefabs =
+            new[] { data.prefabs.coin.gameObject, data.prefabs.gem.gameObject, data.prefabs.mysteryBox.gameObject };
 
         foreach (GameObject go in build) go.SetActive(true);
         music.Play(); // the music's AudioSource plays on awake
@@ -177,18 +185,42 @@ public static class GameScene
             button.freeAdGraphics.SetActive(false);
             return button;
         }).ToArray();
-        Menu<InGameScreen>(parent, "InGame");
-        Menu<GameOverScreen>(parent, "GameOver");
+        // The coin-add effect is the in-game menu's template (copied beside it), which its own
+        // WorldToCanvasRect holds over the position the effect feeds it (the player's).
+        var inGame = Menu<InGameScreen>(parent, "InGame");
+        CoinAddEffect coinAdd = inGame.coinAddEffect;
+        coinAdd.transform.SetParent(inGame.transform, false);
+        UnityEngine.Object.DestroyImmediate(coinAdd.worldToCanvasRect.gameObject);
+        coinAdd.worldToCanvasRect = coinAdd.gameObject.AddComponent<WorldToCanvasRect>();
+        coinAdd.worldToCanvasRect.followType = WorldToCanvasRect.FollowType.Vector3;
+        var gameOver = Menu<GameOverScreen>(parent, "GameOver");
         Menu<StoreScreen>(parent, "Store");
         var shop = Menu<ShopMenu>(parent, "Shop");
         Card(shop.smallCardTemplate); Card(shop.bigSkinCard);
         Button(shop.smallCardTemplate.useButton); Button(shop.useButton); Button(shop.tryButton);
+        // The shop's tiled pattern behind it, and its boat view.
+        GameObject pattern = Obj("Background", shop.transform, true);
+        pattern.transform.SetAsFirstSibling();
+        Add<RawImage>(pattern).uvRect = new Rect(0f, 0f, 1f, 10f);
+        Add<ImageTiler>(pattern);
+        BoatView(shop, shop.shipCanvasGroup);
         var missions = Menu<MissionScreen>(parent, "MissionScreen");
         missions.missionTimerText.key = "newMissionsIn";
         missions.missionAvailableText.key = "newMissionsAvailable";
         missions.curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         missions.allCompleteEffect.SetActive(false);
-        for (int i = 0; i < 3; i++) missions.missions.Add(Add<MissionObjectUI>(Obj("Mission" + (i + 1), missions.missionHolder, true)));
+        for (int i = 0; i < 3; i++)
+        {
+            // A row's frame is a skewed image; its bar carries a FillBar over the bar's fill image.
+            var mission = Obj("Mission" + (i + 1), missions.missionHolder, true).AddComponent<MissionObjectUI>();
+            var frame = Add<UIExtensions.ImageExtended>(Obj("frame", mission.transform, true));
+            frame.skew = new Vector2(10f, 0f);
+            mission.frame = frame;
+            Fill(mission);
+            var bar = mission.fillBar.AddComponent<Rennotra.UI.FillBar>();
+            bar.holderRect = mission.distanceFillArea; bar.fillImage = mission.maximumSlider;
+            missions.missions.Add(mission);
+        }
         // The options menu goes back through its own Back (the back button), not the menu order.
         var options = Menu<OptionsMenu>(parent, "Options");
         options.autoOrder = false;
@@ -201,6 +233,8 @@ public static class GameScene
         var specialBoatPopup = Menu<DuckyPopup>(parent, "SpecialBoatPopup");
         specialBoatPopup.closePreviousMenu = false;
         Card(specialBoatPopup.shipSkin);
+        BoatView(specialBoatPopup);
+        WatchAd(gameOver.doubleButton, gameOver.gemsForAdsButton, gameOver.tryBoatButton, reward.doubleButton, specialBoatPopup.tryButton, shop.tryButton);
         Menu<OfferPopup>(parent, "OfferPopup");
         Menu<BossRaceScreen>(parent, "BossRaceScreen");
         var rateUs = Menu<RateUs>(parent, "RateUs");
@@ -216,6 +250,23 @@ public static class GameScene
     static void Card(UIShipSkin card)
     {
         Add<Canvas>(card.gameObject); Add<CanvasGroup>(card.gameObject); Add<Animator>(card.gameObject);
+    }
+
+    /// <summary>A menu's boat view: a camera drawn into its rect, and a 3D model that fades with the menu.</summary>
+    static void BoatView(MenuScreen menu, params CanvasGroup[] groups)
+    {
+        GameObject view = Obj("BoatView", menu.transform, true);
+        Add<UICameraRect>(view);
+        var model = Add<UI3DModel>(Obj("Model", view.transform, true));
+        model.canvasGroups = groups.Prepend(menu.GetComponent<CanvasGroup>()).ToArray();
+        model.renderers = new[] { Add<MeshRenderer>(model.gameObject) };
+        model.renderers[0].sharedMaterial = new Material { name = "Model" };
+    }
+
+    /// <summary>Ad buttons show their "watch ad" label.</summary>
+    static void WatchAd(params Component[] buttons)
+    {
+        foreach (Component button in buttons) Add<WatchAdButton>(button.gameObject);
     }
 
     static void Button(GameButton button)
