@@ -15,7 +15,7 @@ using UnityEngine.UI;
 
 public static class GameScene
 {
-    public const int WaterLayer = 4, GroundLayer = 8, TrackLayer = 10;
+    public const int WaterLayer = 4, UILayer = 5, GroundLayer = 8, TrackLayer = 10;
     static Transform prefabs;
     static readonly List<UnityEngine.Object> assets = new List<UnityEngine.Object>();
     static SceneData data;
@@ -168,6 +168,9 @@ public static class GameScene
         Add<AssetPreloader>(Root("AssetPreloader", build)).prefabs =
             new[] { data.prefabs.coin.gameObject, data.prefabs.gem.gameObject, data.prefabs.mysteryBox.gameObject };
 
+        // The cameras beside the main one draw the interface layer only.
+        foreach (Camera camera in build.SelectMany(go => go.GetComponentsInChildren<Camera>(true)).Where(c => !c.CompareTag("MainCamera")))
+            camera.cullingMask = 1 << UILayer;
         foreach (GameObject go in build) go.SetActive(true);
         music.Play(); // the music's AudioSource plays on awake
     }

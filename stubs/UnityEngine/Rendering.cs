@@ -133,6 +133,7 @@ namespace UnityEngine
         static readonly List<Camera> cameras = new List<Camera>();
 
         public float fieldOfView = 60f;
+        public int cullingMask = -1;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         /// <summary>Viewport rectangle in normalized screen coordinates.</summary>
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
@@ -154,7 +155,8 @@ namespace UnityEngine
         public static Camera current { get; private set; }
 
         /// <summary>The frame's render pass, after LateUpdate: nothing is drawn, but while each active camera is
-        /// current, the behaviours on objects with an enabled renderer get OnWillRenderObject (no culling).</summary>
+        /// current, the behaviours on objects with an enabled renderer in its culling mask's layers get
+        /// OnWillRenderObject (no frustum culling).</summary>
         internal static void Render()
         {
             cameras.RemoveAll(c => c.destroyed);
@@ -163,7 +165,7 @@ namespace UnityEngine
             {
                 current = camera;
                 foreach (Behaviour b in listeners)
-                    if (!b.destroyed && b.isActiveAndEnabled && b.GetComponent<Renderer>() is Renderer r && r.enabled)
+                    if (!b.destroyed && b.isActiveAndEnabled && (camera.cullingMask & (1 << b.gameObject.layer)) != 0 && b.GetComponent<Renderer>() is Renderer r && r.enabled)
                         Engine.Call(b, "OnWillRenderObject", null);
             }
             current = null;
