@@ -161,7 +161,7 @@ namespace UnityEngine
         {
             cameras.RemoveAll(c => c.destroyed);
             var listeners = Engine.behaviours.Where(b => b is MonoBehaviour && Engine.Method(b.GetType(), "OnWillRenderObject") != null).ToArray();
-            foreach (Camera camera in listeners.Length == 0 ? new Camera[0] : cameras.Where(c => c.isActiveAndEnabled).ToArray())
+            foreach (Camera camera in cameras.Where(c => c.isActiveAndEnabled).ToArray())
             {
                 current = camera;
                 foreach (Behaviour b in listeners)

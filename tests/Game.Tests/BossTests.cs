@@ -8,10 +8,7 @@ public class BossTests : GameTest
     static void OpenBossScreen(int stage)
     {
         Var.startingLevel = stage;
-        TutorialDone();
-        Boot();
-        if (The.gameUI.missionScreen.open) Press("MissionScreen.CloseButton");
-        Seconds(1);
+        BootToMainMenu();
     }
 
     /// <summary>Spends a free try, waits for the boss level to load and races it to the end.</summary>

@@ -11,24 +11,6 @@ public class GameOverTests : GameTest
 
     public GameOverTests() { Var.mysteryBoxChance = Var.mysteryBoxPowerChance = 0; }
 
-    /// <summary>Races a started race to its end, first or behind a bot, and opens the game over screen.</summary>
-    static void EndRace(bool win = true)
-    {
-        if (!win) The.gameLogic.pawns.First(p => p != The.player).transform.position = new Vector3(0f, 0.5f, Var.levelCompleteDistance + Var.levelDistanceStart - 10f);
-        FinishRace();
-        Seconds(2);
-        if (The.gameUI.missionScreen.open) Press("MissionScreen.CloseButton");
-        Seconds(1);
-        Assert.True(The.gameUI.gameOverScreen.open, Program.State());
-    }
-
-    static void Collect(string button = "CollectScoreButton")
-    {
-        Press("GameOverScreen." + button);
-        Seconds(4);
-        Assert.Equal(GameState.MainMenu, The.gameLogic.gameState);
-    }
-
     [Fact]
     public void CollectAfterAWonRaceAddsTheRunOnceAndPlaysTheNextStage()
     {

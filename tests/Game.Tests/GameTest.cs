@@ -78,6 +78,15 @@ public abstract class GameTest : IDisposable
         Input.SetMouseButton(false);
     }
 
+    /// <summary>Boots a save whose tutorial is done and leaves the missions for the main menu.</summary>
+    protected static void BootToMainMenu()
+    {
+        TutorialDone();
+        Boot();
+        if (The.gameUI.missionScreen.open) Press("MissionScreen.CloseButton");
+        Seconds(1);
+    }
+
     /// <summary>Boots a save whose tutorial is done, leaves the missions and presses play.</summary>
     protected static void StartRace()
     {
@@ -97,6 +106,25 @@ public abstract class GameTest : IDisposable
         The.player.transform.position = new Vector3(0f, 0.5f, finish - 30f);
         placeRivals?.Invoke();
         Race(30);
+    }
+
+    /// <summary>Races a started race to its end, first or behind a bot, and opens the game over screen.</summary>
+    protected static void EndRace(bool win = true)
+    {
+        if (!win) The.gameLogic.pawns.First(p => p != The.player).transform.position = new Vector3(0f, 0.5f, Var.levelCompleteDistance + Var.levelDistanceStart - 10f);
+        FinishRace();
+        Seconds(2);
+        if (The.gameUI.missionScreen.open) Press("MissionScreen.CloseButton");
+        Seconds(1);
+        Assert.True(The.gameUI.gameOverScreen.open, Program.State());
+    }
+
+    /// <summary>Collects the run at the game over screen; the scene reloads to the main menu.</summary>
+    protected static void Collect(string button = "CollectScoreButton")
+    {
+        Press("GameOverScreen." + button);
+        Seconds(4);
+        Assert.Equal(GameState.MainMenu, The.gameLogic.gameState);
     }
 
     /// <summary>A save whose tutorial is done, written before the boot.</summary>

@@ -7,15 +7,6 @@ using Xunit;
 
 public class MenuTests : GameTest
 {
-    /// <summary>Boots a save whose tutorial is done to the main menu.</summary>
-    static void Menu()
-    {
-        TutorialDone();
-        Boot();
-        if (The.gameUI.missionScreen.open) Press("MissionScreen.CloseButton");
-        Seconds(1);
-    }
-
     static void Key(KeyCode key)
     {
         Input.PressKey(key);
@@ -34,7 +25,7 @@ public class MenuTests : GameTest
     [Fact]
     public void SoundAndVibrationSwitchedOffStayOffAfterARestartAndSilenceTheClips()
     {
-        Menu();
+        BootToMainMenu();
         Assert.NotNull(PlayTestClip());
         Press("MainMenu.OpenOptionsButton");
         Press("OptionsMenu.SoundButton");
@@ -51,7 +42,7 @@ public class MenuTests : GameTest
     [Fact]
     public void OptionsSetTheSensitivityOpenThePrivacyLinkAndGoBackToTheMainMenu()
     {
-        Menu();
+        BootToMainMenu();
         Press("MainMenu.OpenOptionsButton");
         Assert.Equal(3300f, The.optionsMenu.sensitivitySlider.value);
         The.optionsMenu.sensitivitySlider.value = 2000f;
@@ -73,7 +64,7 @@ public class MenuTests : GameTest
     [Fact]
     public void EnoughSecretTapsOpenTheSecretMenuAndTheDebugMenuCheats()
     {
-        Menu();
+        BootToMainMenu();
         Press("MainMenu.OpenOptionsButton");
         for (int i = 0; i < 11; i++) Press("OptionsMenu.SecretMenuButton");
         Assert.False(SecretMenu.instance.secretMenu.activeSelf);
@@ -98,7 +89,7 @@ public class MenuTests : GameTest
     [Fact]
     public void TheBackButtonOpensTheExitPopupInTheMainMenuGoesBackElsewhereAndWaitsInARace()
     {
-        Menu();
+        BootToMainMenu();
         Press("MainMenu.OpenShopButton");
         Seconds(1);
         Key(KeyCode.Escape);
@@ -138,7 +129,8 @@ public class MenuTests : GameTest
         Var.startingLevel = Var.rateUsLevel;
         Var.mysteryBoxChance = Var.mysteryBoxPowerChance = 0;
         StartRace();
-        FinishAndCollect();
+        EndRace();
+        Collect();
         Assert.True(Screen("RateUs").open);
 
         Application.OpenURL("");
@@ -150,24 +142,15 @@ public class MenuTests : GameTest
 
         Var.startingLevel = Var.rateUsLevel;
         Press("GuiControl.StartGame");
-        FinishAndCollect();
+        EndRace();
+        Collect();
         Assert.False(Screen("RateUs").open);
-    }
-
-    static void FinishAndCollect()
-    {
-        FinishRace();
-        Seconds(2);
-        if (The.gameUI.missionScreen.open) Press("MissionScreen.CloseButton");
-        Seconds(1);
-        Press("GameOverScreen.CollectScoreButton");
-        Seconds(4);
     }
 
     [Fact]
     public void ThreeStarsOrFewerCloseRateUsWithoutTheStore()
     {
-        Menu();
+        BootToMainMenu();
         MenuScreen.Open(Screen("RateUs"));
         Application.OpenURL("");
         Press("RateUs.StarClick 2");
@@ -214,7 +197,7 @@ public class MenuTests : GameTest
     [Fact]
     public void ConsoleCommandsDoTheirWorkAndReportItAndABadNumberIsReported()
     {
-        Menu();
+        BootToMainMenu();
         var console = Rennotra.Console.instance;
         string Run(string line)
         {

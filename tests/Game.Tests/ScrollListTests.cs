@@ -10,10 +10,7 @@ public class ScrollListTests : GameTest
     /// <summary>Boots a save whose tutorial is done and opens the store.</summary>
     static void Store()
     {
-        TutorialDone();
-        Boot();
-        if (The.gameUI.missionScreen.open) Press("MissionScreen.CloseButton");
-        Seconds(1);
+        BootToMainMenu();
         Press("MainMenu.OpenStoreButton");
         Seconds(1);
         list = The.gameUI.storeMenu.dailyScrollRect.content.GetComponent<InfiniScrollRect>();

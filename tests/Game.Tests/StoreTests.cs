@@ -13,10 +13,7 @@ public class StoreTests : GameTest
     static void Menu(double coins, int gems = 0)
     {
         Var.totalScore = coins; Var.totalGems = gems;
-        TutorialDone();
-        Boot();
-        if (The.gameUI.missionScreen.open) Press("MissionScreen.CloseButton");
-        Seconds(1);
+        BootToMainMenu();
     }
 
     static UpgradeButton Upgrade(UpgradeType t) => The.gameUI.mainScreen.upgradeButtons.First(b => b.type == t);
