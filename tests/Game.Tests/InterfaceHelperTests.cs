@@ -43,8 +43,10 @@ public class InterfaceHelperTests : GameTest
     {
         StartRace();
         InGameScreen screen = The.gameUI.inGameScreen;
-        for (int f = 0; f < 60 * 30 && !screen.currentCoinAddEffect; f++) Race(1f / 60f);
-        Seconds(0.5f);
+        Race(2);
+        Object.Instantiate(The.resources.prefabs.coin).transform.position = The.player.transform.position;
+        for (int f = 0; f < 60 * 5 && !screen.currentCoinAddEffect; f++) Race(1f / 60f);
+        Race(0.5f);
         // The player's place on the 1080 x 1920 canvas, from the centre (the effect lags it by a physics step).
         Vector3 player = Camera.main.WorldToViewportPoint(The.player.transform.position);
         var onCanvas = new Vector2((player.x - 0.5f) * Screen.width, (player.y - 0.5f) * Screen.height);
