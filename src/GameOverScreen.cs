@@ -453,7 +453,7 @@ public class GameOverScreen : MenuScreen {
 
 	public void CollectDoubleScore()
 	{
-		Var.totalScore += Var.scoreInRun;
+		Var.totalScore += GetDoubleScoreAmount() - Var.scoreInRun;
 		Var.scoreInRun = GetDoubleScoreAmount();
 
 		//Analytics

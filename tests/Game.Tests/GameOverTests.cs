@@ -28,14 +28,21 @@ public class GameOverTests : GameTest
     }
 
     [Fact]
-    public void DoubleCollectAfterTheCompletedAdPaysTheRunOnceMore()
+    public void DoubleCollectAfterTheCompletedAdPaysWhatItShowsCountingUpFromTheOldTotal()
     {
+        Var.totalScore = 100;
         StartRace();
-        EndRace(false);
-        double run = Var.scoreInRun;
-        Collect("CollectDoubleScoreButton");
-        Assert.Equal(2 * run, Var.totalScore);
-        Assert.Equal(0, Var.startingLevel);
+        Input.SetMouseButton(true); // held through a jump: the boat lands upside down
+        Seconds(30);
+        Input.SetMouseButton(false);
+        if (The.gameUI.missionScreen.open) Press("MissionScreen.CloseButton");
+        Seconds(1);
+        Assert.True(Var.scoreInRun < 25, Program.State()); // the double is the minimum, 50
+        Assert.Equal("GET 50", Screen.doubleText.text);
+        Press("GameOverScreen.CollectDoubleScoreButton");
+        double low = 1e9;
+        for (int f = 0; f < 240; f++) { Seconds(1 / 60f); if (double.TryParse(The.gameUI.primaryCurrencyText.text, out double c)) low = System.Math.Min(low, c); }
+        Assert.Equal((100d, 150d), (low, Var.totalScore));
     }
 
     [Fact]
