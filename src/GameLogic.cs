@@ -615,6 +615,7 @@ public class GameLogic : MonoBehaviour
         }
 
         Vibration.Impact(IosTapticFeedback.ImpactFeedback.Light);
+        Var.tempSelectedShip = null;
         if (Var.boughtShips.Contains(targetSkin.name))
             Var.selectedShipName = targetSkin.name;
         else Var.tempSelectedShip = targetSkin.name;

@@ -130,6 +130,24 @@ public class ShopTests : GameTest
     }
 
     [Fact]
+    public void ChoosingAnOwnedBoatEndsATryForTheNextRacesToo()
+    {
+        OpenShop(0);
+        Press("Ducky ShopSmallCard.Click");
+        Press("ShopMenu.TrySkinButton");
+        Seconds(1);
+        Press("MainMenu.OpenShopButton");
+        Press("Jetski4 ShopSmallCard.Click");
+        Card("Jetski4").useButton.Click();
+        Seconds(1);
+        Assert.Equal("Jetski4", The.player.currentSkin.name);
+        Press("GuiControl.StartGame");
+        FinishRace();
+        CollectRun();
+        Assert.Equal("Jetski4", The.player.currentSkin.name);
+    }
+
+    [Fact]
     public void ALostRaceBringsThePopupWithABoatToTryAndNoThanksGoesBackToTheMenu()
     {
         Var.startingLevel = 2;
