@@ -753,7 +753,7 @@ public class GuiControl : MonoBehaviour
 		}
 		else
 		{
-			MenuScreen.activeScreen.Back();
+			(MenuScreen.activeScreen ? MenuScreen.activeScreen : MenuScreen.screens.FindLast(s => s.open)).Back();
 		}
 	}
 

@@ -124,6 +124,19 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void TheBackButtonLeavesTheStoreAfterItsErrorPopupIsClosed()
+    {
+        BootToMainMenu();
+        Press("MainMenu.OpenStoreButton");
+        Press("Purchaser.BuyConsumable android_gems500 0 500");
+        Seconds(2);
+        Press("Purchaser.CloseErrorPopup");
+        Key(KeyCode.Escape);
+        Assert.False(The.gameUI.storeMenu.open);
+        Assert.True(The.gameUI.mainScreen.open);
+    }
+
+    [Fact]
     public void AFinishedRaceAtTheRateUsLevelOpensRateUsOnceAndFiveStarsOpenTheStore()
     {
         Var.startingLevel = Var.rateUsLevel;
