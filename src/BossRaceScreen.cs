@@ -197,7 +197,7 @@ public class BossRaceScreen : MenuScreen
 
     public void Refresh(bool animate = false)
     {
-        if (The.gameLogic.gameState == GameState.NotStarted)
+        if (The.gameLogic.gameState != GameState.GameOver)
         {
             currentTokens = Var.currentTokens;
         }

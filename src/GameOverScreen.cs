@@ -160,7 +160,7 @@ public class GameOverScreen : MenuScreen {
 		if(Var.currentBoss != null)
 		{
 			MenuScreen.Open(The.gameUI.bossRaceScreen);
-			The.gameUI.bossRaceScreen.Refresh();
+			The.gameUI.bossRaceScreen.Refresh(true);
 			return;
 		}
 

@@ -75,6 +75,23 @@ public class BossTests : GameTest
     }
 
     [Fact]
+    public void TheScreenShowsTheTokensHeldAndAWonTokenMovesTheBarFromTheOldCount()
+    {
+        Var.currentTokens = 1;
+        OpenBossScreen(Var.bossStartingLevel);
+        Press("MainMenu.BossButton");
+        Assert.Equal("1/" + Var.tokenGoal, The.gameUI.bossRaceScreen.progressBarText.text);
+        RaceTheBoss(true);
+        Seconds(4);
+        Press("RewardScreen.CollectButton");
+        BossRaceScreen screen = The.gameUI.bossRaceScreen;
+        Assert.Equal(("1/" + Var.tokenGoal, 1f / Var.tokenGoal), (screen.progressBarText.text, screen.progressBarIncreaseFill.fillAmount));
+        Seconds(1);
+        Assert.Equal("2/" + Var.tokenGoal, screen.progressBarText.text);
+        Assert.InRange(screen.progressBarIncreaseFill.fillAmount, 1.9f / Var.tokenGoal, 2f / Var.tokenGoal);
+    }
+
+    [Fact]
     public void TriesAreBoughtForGemsOrTheGemOfferOpens()
     {
         OpenBossScreen(Var.bossStartingLevel);

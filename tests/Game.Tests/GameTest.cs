@@ -24,6 +24,7 @@ public abstract class GameTest : IDisposable
         Engine.Reset();
         LeanTween.cancelAll();
         UnityEngine.Purchasing.StandInStore.paid = false;
+        AndroidNotifications.scheduled.Clear();
         Application.systemLanguage = SystemLanguage.English;
         // The game's statics start as on a fresh process.
         foreach (var (field, value) in Initial.Value) field.SetValue(null, Copy(value));
