@@ -539,7 +539,7 @@ public class PlayerControl : Pawn
 
     public override void Crash(CrashType targetType, bool modifyCrashType = false)
     {
-        if (!canCrash) { return; }
+        if (!canCrash || Cheats.godmode) { return; }
 
         if (!crashed)
         {
