@@ -307,12 +307,12 @@ public static class GameScene
         d.prefabs.gem = Currency("Gem", CurrencyType.Secondary);
         d.flat = Piece("WaterPiece_Flat", TrackPiece.pieceType.Obstacle);
         d.coins = Piece("WaterPiece_Coins", TrackPiece.pieceType.Obstacle);
-        d.jump = Piece("WaterPiece_Jump", TrackPiece.pieceType.Jump);
+        d.jump = Piece("WaterPiece_Jump", TrackPiece.pieceType.Jump, wave: true);
         d.prefabs.smallRamp = Ramp("SmallRamp");
         d.ramp = Piece("WaterPiece_Ramp", TrackPiece.pieceType.Jump);
         GameObject spawner = Obj("RampSpawner", d.ramp.transform, true);
-        // The spawner gives the ramp its place and slope.
-        spawner.transform.localPosition = new Vector3(0f, 0f, 20f);
+        // The spawner gives the ramp its place and slope: its foot at the water, its top 8 units on.
+        spawner.transform.localPosition = new Vector3(0f, 8f * Mathf.Sin(20f * Mathf.Deg2Rad), 20f);
         spawner.transform.localRotation = d.prefabs.smallRamp.transform.localRotation;
         Add<RampSpawner>(spawner);
         d.finish = Piece("WaterPiece_Finishline", TrackPiece.pieceType.Finishline);
@@ -331,8 +331,7 @@ public static class GameScene
         // The coins piece's coins are laid under their CoinSpawner.
         Transform coins = Add<CoinSpawner>(Obj("Coins", d.coins.transform, true)).transform;
         for (int i = 0; i < 5; i++) Place(d.prefabs.coin, coins, new Vector3(0f, 0.8f, 4f + 4f * i));
-        Place(d.prefabs.gem, coins, new Vector3(0f, 0.8f, 24f));
-        d.environment = Piece("Environment", TrackPiece.pieceType.Obstacle);
+        d.environment = Piece("Environment", TrackPiece.pieceType.Obstacle, sides: false);
         d.environment.usageType = TrackPiece.UsageType.Environment;
         d.environment.isWater = false;
         d.environment.gameObject.layer = TrackLayer;
@@ -445,9 +444,9 @@ public static class GameScene
     }
 
     /// <summary>A track piece: a water surface 28 units long at y = 0 (its collider, on the water layer),
-    /// and its end point. A jump piece has a wave: a slope on the water layer that boats ride up and off,
-    /// between banks.</summary>
-    static TrackPiece Piece(string name, TrackPiece.pieceType type)
+    /// and its end point. A track piece has sides: walls tagged trackSide along its edges, that the pawns
+    /// bounce off. A piece with a wave has a slope on the water layer that boats ride up and off.</summary>
+    static TrackPiece Piece(string name, TrackPiece.pieceType type, bool wave = false, bool sides = true)
     {
         GameObject go = Prefab(name);
         go.layer = WaterLayer;
@@ -461,23 +460,24 @@ public static class GameScene
         piece.isWater = true;
         piece.batchMeshes = false;
         piece.endPoint.localPosition = new Vector3(0f, 0f, Var.tileLength);
-        if (type == TrackPiece.pieceType.Jump)
+        if (wave)
         {
-            GameObject wave = Obj("Wave", go.transform, true);
-            wave.layer = WaterLayer;
-            wave.transform.localPosition = new Vector3(0f, 1.2f, 14f);
-            wave.transform.localRotation = Quaternion.Euler(-20f, 0f, 0f);
-            Add<BoxCollider>(wave).size = new Vector3(Var.trackWidth, 1f, 10f);
-            Add<TrackPieceCollider>(wave).owner = piece;
-            // The wave's banks: side colliders just outside the track's width (the pawns keep within it).
-            foreach (float side in new[] { -1f, 1f })
-            {
-                GameObject bank = Obj(side < 0 ? "SideLeft" : "SideRight", go.transform, true);
-                bank.layer = TrackLayer;
-                bank.transform.localPosition = new Vector3(side * (Var.trackWidth / 2f + 1.5f), 0.5f, Var.tileLength / 2f);
-                Add<BoxCollider>(bank).size = new Vector3(1f, 3f, Var.tileLength);
-                Add<TrackPieceCollider>(bank).owner = piece;
-            }
+            GameObject slope = Obj("Wave", go.transform, true);
+            slope.layer = WaterLayer;
+            slope.transform.localPosition = new Vector3(0f, 1.2f, 14f);
+            slope.transform.localRotation = Quaternion.Euler(-20f, 0f, 0f);
+            Add<BoxCollider>(slope).size = new Vector3(Var.trackWidth, 1f, 10f);
+            Add<TrackPieceCollider>(slope).owner = piece;
+        }
+        // The sides rise high above the water, so that no jump leaves the track over them.
+        foreach (float side in sides ? new[] { -1f, 1f } : new float[0])
+        {
+            GameObject wall = Obj(side < 0 ? "SideLeft" : "SideRight", go.transform, true);
+            wall.layer = TrackLayer;
+            wall.tag = "trackSide";
+            wall.transform.localPosition = new Vector3(side * (Var.trackWidth / 2f + 0.5f), 9f, Var.tileLength / 2f);
+            Add<BoxCollider>(wall).size = new Vector3(1f, 20f, Var.tileLength);
+            Add<TrackPieceCollider>(wall).owner = piece;
         }
         return piece;
     }

@@ -1,8 +1,8 @@
 // Stand-in for Unity's 3D physics, plain: colliders are boxes (Box; Capsule, Sphere and Mesh by their
 // bounds) in their transform's space; raycasts hit them by layer mask and skip the collider the ray
 // starts in; each fixed step a Rigidbody moves by its velocity under gravity, forces and drag, turns
-// by its angular velocity and honours constraints and isKinematic; where its collider comes to
-// overlap another it is pushed out, and both get OnCollisionEnter.
+// by its angular velocity and honours constraints and isKinematic (MovePosition takes effect there);
+// where its collider comes to overlap another it is pushed out, and both get OnCollisionEnter.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,10 +107,12 @@ namespace UnityEngine
         public bool useGravity = true, isKinematic;
         public RigidbodyConstraints constraints;
         internal Vector3 force, torque;
+        internal Vector3? movedTo;
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public void MovePosition(Vector3 p) => transform.position = p;
+        /// <summary>Moves the body in the next physics step, as the engine does.</summary>
+        public void MovePosition(Vector3 p) => movedTo = p;
         public void MoveRotation(Quaternion r) => transform.rotation = r;
         public bool IsSleeping() => false;
         public void ResetCenterOfMass() { }
@@ -233,6 +235,7 @@ namespace UnityEngine
             var bodies = GameObject.all.ToArray().SelectMany(g => g.components.OfType<Rigidbody>()).Where(b => !b.destroyed && b.gameObject.activeInHierarchy).ToList();
             foreach (Rigidbody b in bodies)
             {
+                if (b.movedTo is Vector3 moved) { b.transform.position = moved; b.movedTo = null; }
                 if (b.isKinematic) { b.force = b.torque = Vector3.zero; continue; }
                 if (b.useGravity) b.velocity += gravity * dt;
                 b.velocity += b.force / b.mass * dt;

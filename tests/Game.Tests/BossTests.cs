@@ -17,7 +17,7 @@ public class BossTests : GameTest
         Press("BossRaceScreen.FreeRaceButton");
         Seconds(4);
         Press("GuiControl.StartGame");
-        Race(45);
+        Race(20); // short of the line: the boss keeps its lead until the unpassable point
         FinishRace(() => The.boss.transform.position = The.player.transform.position + new Vector3(0f, 0f, overtake ? -20f : 20f));
     }
 
@@ -54,6 +54,21 @@ public class BossTests : GameTest
         Assert.NotNull(The.boss);
         Assert.True(The.boss.transform.position.z > The.player.transform.position.z);
         Assert.Contains(The.boss, The.gameLogic.pawns);
+    }
+
+    [Fact]
+    public void TheBossKeepsItsLeadUntilTheUnpassablePoint()
+    {
+        OpenBossScreen(Var.bossStartingLevel);
+        Press("MainMenu.BossButton");
+        Press("BossRaceScreen.FreeRaceButton");
+        Seconds(4);
+        Press("GuiControl.StartGame");
+        // Raced with the player's own controls to half the track, short of the least unpassable point.
+        while (The.player.transform.position.z < 0.5f * Var.levelCompleteDistance && The.gameLogic.gameState == GameState.Gameplay) Race(0.5f);
+        Assert.True(Var.GetBossUnpassableValue() > 0.5f);
+        Assert.True(The.boss.transform.position.z > The.player.transform.position.z);
+        Assert.Equal(2, The.player.racePosition);
     }
 
     [Fact]

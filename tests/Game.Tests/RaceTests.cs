@@ -43,17 +43,35 @@ public class RaceTests : GameTest
     }
 
     [Fact]
-    public void ARampLaunchesTheBoatAndCountsARampJump()
+    public void TheRampPieceLaunchesTheBoatAndItsBoatUnlocksAtTheGameOver()
     {
         StartRace();
-        Race(2);
-        JumpRamp ramp = The.resources.prefabs.smallRamp;
-        Object.Instantiate(ramp, The.player.transform.position + new Vector3(0f, 0f, 25f), ramp.transform.rotation);
+        Race(1);
+        // The level's ramp piece laid just ahead on the flat start: the boat driven straight rides up its ramp.
+        TrackPiece piece = The.world.currentlevel.levelTrackPieces.First(p => p.name == "WaterPiece_Ramp");
+        Object.Instantiate(piece, new Vector3(0f, 0f, The.player.transform.position.z + 2f), Quaternion.identity);
         Input.SetMouseButton(true);
-        for (int f = 0; f < 180 && !The.player.inAir; f++) Program.Frames(1);
-        Assert.True(The.player.inAir);
-        Assert.True(The.player.body.velocity.y > 5f);
+        for (int f = 0; f < 180 && The.player.body.velocity.y < 5f; f++) Program.Frames(1);
+        Input.SetMouseButton(false);
         Assert.Equal(1, Var.rampJumps);
+        Seconds(0.5f);
+        Assert.True(The.player.inAir);
+
+        EndRace();
+        Assert.Contains("Raft", Var.boughtShips); // its challenge: one ramp jump
+    }
+
+    [Fact]
+    public void TheTrackSidesKeepASteeredBoatOnTheTrack()
+    {
+        StartRace();
+        Input.SetMouseButton(true);
+        for (int f = 0; f < 300; f++)
+        {
+            Input.SetMousePosition(Input.mousePosition + new Vector3(3f, 0f, 0f));
+            Program.Frames(1);
+        }
+        Assert.InRange(The.player.transform.position.x, 5f, Var.trackWidth / 2f);
     }
 
     [Fact]

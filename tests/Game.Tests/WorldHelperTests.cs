@@ -15,7 +15,7 @@ public class WorldHelperTests : GameTest
         Seconds(0.1f);
         Assert.Empty(piece.GetComponentsInChildren<RampSpawner>(true));
         JumpRamp ramp = piece.GetComponentsInChildren<JumpRamp>(true).Single();
-        Assert.Equal(new Vector3(0f, 0f, 520f), ramp.transform.position);
+        Assert.Equal(new Vector3(0f, 8f * Mathf.Sin(20f * Mathf.Deg2Rad), 520f), ramp.transform.position); // its foot at the water
         Assert.Equal(Quaternion.Euler(-20f, 0f, 0f).eulerAngles, ramp.transform.eulerAngles);
     }
 
