@@ -56,6 +56,8 @@ public static class Program
             case "press": Press(words.Skip(1).ToArray()); break;
             case "console": Rennotra.Console.instance.ExecuteCommand(rest); break;
             case "text": foreach (var text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => t.name == rest)) System.Console.WriteLine(text.text); break;
+            case "pause": Engine.ApplicationPause(true); Frames(1); break;
+            case "resume": Engine.ApplicationPause(false); Frames(1); break;
             case "state": System.Console.WriteLine(State()); break;
             default: System.Console.WriteLine("unknown command: " + words[0]); break;
         }
