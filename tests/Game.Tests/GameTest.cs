@@ -22,6 +22,7 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(dataDir);
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         Engine.Reset();
+        Input.ResetInput();
         LeanTween.cancelAll();
         UnityEngine.Purchasing.StandInStore.paid = false;
         AndroidNotifications.scheduled.Clear();
