@@ -469,14 +469,14 @@ public static class GameScene
             Add<BoxCollider>(slope).size = new Vector3(Var.trackWidth, 1f, 10f);
             Add<TrackPieceCollider>(slope).owner = piece;
         }
-        // The sides rise high above the water, so that no jump leaves the track over them.
+        // The sides rise far above the water, so that no jump leaves the track or lands on them.
         foreach (float side in sides ? new[] { -1f, 1f } : new float[0])
         {
             GameObject wall = Obj(side < 0 ? "SideLeft" : "SideRight", go.transform, true);
             wall.layer = TrackLayer;
             wall.tag = "trackSide";
-            wall.transform.localPosition = new Vector3(side * (Var.trackWidth / 2f + 0.5f), 9f, Var.tileLength / 2f);
-            Add<BoxCollider>(wall).size = new Vector3(1f, 20f, Var.tileLength);
+            wall.transform.localPosition = new Vector3(side * (Var.trackWidth / 2f + 0.5f), 49f, Var.tileLength / 2f);
+            Add<BoxCollider>(wall).size = new Vector3(1f, 100f, Var.tileLength);
             Add<TrackPieceCollider>(wall).owner = piece;
         }
         return piece;
