@@ -470,15 +470,16 @@ public static class GameScene
             Add<TrackPieceCollider>(slope).owner = piece;
         }
         // The sides rise far above the water, so that no jump leaves the track or lands on them.
-        foreach (float side in sides ? new[] { -1f, 1f } : new float[0])
-        {
-            GameObject wall = Obj(side < 0 ? "SideLeft" : "SideRight", go.transform, true);
-            wall.layer = TrackLayer;
-            wall.tag = "trackSide";
-            wall.transform.localPosition = new Vector3(side * (Var.trackWidth / 2f + 0.5f), 49f, Var.tileLength / 2f);
-            Add<BoxCollider>(wall).size = new Vector3(1f, 100f, Var.tileLength);
-            Add<TrackPieceCollider>(wall).owner = piece;
-        }
+        if (sides)
+            foreach (float side in new[] { -1f, 1f })
+            {
+                GameObject wall = Obj(side < 0 ? "SideLeft" : "SideRight", go.transform, true);
+                wall.layer = TrackLayer;
+                wall.tag = "trackSide";
+                wall.transform.localPosition = new Vector3(side * (Var.trackWidth / 2f + 0.5f), 49f, Var.tileLength / 2f);
+                Add<BoxCollider>(wall).size = new Vector3(1f, 100f, Var.tileLength);
+                Add<TrackPieceCollider>(wall).owner = piece;
+            }
         return piece;
     }
 
