@@ -110,7 +110,7 @@ public static class GameScene
         world.ambientSound.source = world.ambientSound.gameObject.AddComponent<AudioSource>();
 
         var racing = Add<RacingControl>(Root("RacingControl", build));
-        racing.racerCount = 4;
+        racing.racerCount = 3; // the last, the leader, starts beside the others at the line
         racing.lastSpawnFormFinish = 6;
 
         build.Add(Instantiate(data.prefabs.player.gameObject, null));
@@ -369,7 +369,9 @@ public static class GameScene
 
         var player = Prefab("Player");
         d.prefabs.player = PawnBody<PlayerControl>(player);
-        d.prefabs.player.baseFastSpeed = 40f;
+        d.prefabs.player.baseFastSpeed = 65f;
+        // Letting go in the air soon stops the flip's spin.
+        d.prefabs.player.GetComponent<Rigidbody>().angularDrag = 2f;
         d.prefabs.bot = PawnBody<BotBoat>(Prefab("BotBoat"));
         // The bot's place above it is a 3D text that faces the camera.
         Add<MeshRenderer>(d.prefabs.bot.positionText.gameObject);

@@ -277,6 +277,7 @@ namespace UnityEngine
             foreach (var go in GameObject.all.ToArray()) if (go.transform.parent == null) DestroyNow(go);
             behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); timed.Clear();
             Time.Reset();
+            fixedAccumulator = 0f;
         }
     }
 
@@ -305,7 +306,11 @@ namespace UnityEngine
             frameCount++;
         }
         internal static void LevelLoaded() => levelLoadTime = time;
-        internal static void Reset() { timeScale = 1f; fixedDeltaTime = 0.02f; }
+        internal static void Reset()
+        {
+            timeScale = 1f; fixedDeltaTime = 0.02f;
+            time = unscaledTime = realtimeSinceStartup = frameDelta = levelLoadTime = 0f; frameCount = 0;
+        }
     }
 
     public static class Debug

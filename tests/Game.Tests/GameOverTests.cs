@@ -32,9 +32,8 @@ public class GameOverTests : GameTest
     {
         Var.totalScore = 100;
         StartRace();
-        Input.SetMouseButton(true); // held through a jump: the boat lands upside down
-        Seconds(30);
-        Input.SetMouseButton(false);
+        Rhythm(0.8f, 0.4f); // held through each take-off and flight: the boat lands upside down
+        Seconds(3);
         if (The.gameUI.missionScreen.open) Press("MissionScreen.CloseButton");
         Seconds(1);
         Assert.True(Var.scoreInRun < 25, Program.State()); // the double is the minimum, 50

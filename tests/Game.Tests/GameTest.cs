@@ -80,6 +80,18 @@ public abstract class GameTest : IDisposable
         Input.SetMouseButton(false);
     }
 
+    /// <summary>Holds and lets go in a fixed rhythm, as the README's race does, until the race ends.</summary>
+    protected static void Rhythm(float hold, float letGo)
+    {
+        for (int i = 0; i < 150 && The.gameLogic.gameState == GameState.Gameplay; i++)
+        {
+            Input.SetMouseButton(true);
+            Seconds(hold);
+            Input.SetMouseButton(false);
+            Seconds(letGo);
+        }
+    }
+
     /// <summary>Boots a save whose tutorial is done and leaves the missions for the main menu.</summary>
     protected static void BootToMainMenu()
     {
@@ -92,6 +104,7 @@ public abstract class GameTest : IDisposable
     /// <summary>Boots a save whose tutorial is done, leaves the missions and presses play.</summary>
     protected static void StartRace()
     {
+        UnityEngine.Random.InitState(1); // one track and one field of rivals
         TutorialDone();
         Boot();
         Var.mysteryBoxRun = false; // the boot draws it at random; a test that wants a box sets it

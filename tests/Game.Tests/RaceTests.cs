@@ -31,11 +31,20 @@ public class RaceTests : GameTest
     }
 
     [Fact]
+    public void PlayedAsTheReadmeRaceDoesANormalRaceIsWon()
+    {
+        StartRace();
+        Rhythm(0.4f, 0.3f);
+        Assert.Equal(GameOverType.WinRace, The.gameLogic.gameOverType);
+        Assert.Equal(1, The.player.racePosition);
+        Assert.True(The.leaderBot, "the leader raced");
+    }
+
+    [Fact]
     public void HeldThroughAJumpTheBoatFlipsForCoinsAndLandingUpsideDownCrashes()
     {
         StartRace();
-        Input.SetMouseButton(true);
-        for (int f = 0; f < 60 * 60 && The.gameLogic.gameState == GameState.Gameplay; f++) Program.Frames(1);
+        Rhythm(0.8f, 0.4f); // held through each take-off and flight
         Assert.True(Var.flipCount > 0);
         Assert.True(Var.scoreInRun >= Var.flipCount * Var.coinsPerFlip);
         Assert.True(The.player.crashed);

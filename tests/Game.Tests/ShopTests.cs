@@ -152,9 +152,7 @@ public class ShopTests : GameTest
     {
         Var.startingLevel = 2;
         StartRace();
-        Input.SetMouseButton(true);
-        for (int f = 0; f < 60 * 60 && The.gameLogic.gameState == GameState.Gameplay; f++) Program.Frames(1);
-        Input.SetMouseButton(false);
+        Rhythm(0.8f, 0.4f); // held through each take-off and flight: the boat lands upside down
         Assert.Equal(GameOverType.Crash, The.gameLogic.gameOverType);
         CollectRun();
         DuckyPopup popup = The.gameUI.specialBoatPopup;
