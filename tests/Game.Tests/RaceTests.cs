@@ -13,7 +13,7 @@ public class RaceTests : GameTest
         Assert.Equal(GameState.Gameplay, The.gameLogic.gameState);
         Assert.True(The.gameUI.inGameScreen.open);
         Seconds(2);
-        // Pawns on the shown track move; one laid far ahead waits until its water is shown.
+        // The pawns on the shown track move.
         Assert.All(The.gameLogic.pawns.Where(p => p.transform.position.z < The.player.transform.position.z + 100f), p => Assert.True(p.body.velocity.z > 1f, p.name));
 
         Race(120);
