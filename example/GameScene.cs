@@ -371,7 +371,7 @@ public static class GameScene
         d.prefabs.player = PawnBody<PlayerControl>(player);
         d.prefabs.player.baseFastSpeed = 65f;
         // Letting go in the air soon stops the flip's spin.
-        d.prefabs.player.GetComponent<Rigidbody>().angularDrag = 2f;
+        d.prefabs.player.GetComponent<Rigidbody>().angularDrag = 4f;
         d.prefabs.bot = PawnBody<BotBoat>(Prefab("BotBoat"));
         // The bot's place above it is a 3D text that faces the camera.
         Add<MeshRenderer>(d.prefabs.bot.positionText.gameObject);
@@ -486,7 +486,8 @@ public static class GameScene
     }
 
     /// <summary>A jump ramp: a slope 8 units long rising to its pivot at the top, on the ground layer,
-    /// with a 3-unit-high renderer and a launch direction 30 degrees up.</summary>
+    /// with a low renderer at its top lip (half its height is the launch's push, so a flight lasts about as
+    /// long as one off a wave) and a launch direction 30 degrees up.</summary>
     static JumpRamp Ramp(string name)
     {
         GameObject go = Prefab(name);
@@ -495,7 +496,7 @@ public static class GameScene
         var box = Add<BoxCollider>(go);
         box.center = new Vector3(0f, -0.5f, -4f);
         box.size = new Vector3(6f, 1f, 8f);
-        Add<MeshFilter>(go).sharedMesh = new Mesh { name = name, bounds = new Bounds(new Vector3(0f, -1.5f, -4f), new Vector3(6f, 3f, 8f)) };
+        Add<MeshFilter>(go).sharedMesh = new Mesh { name = name, bounds = new Bounds(new Vector3(0f, -0.1f, -0.75f), new Vector3(6f, 0.2f, 1.5f)) };
         Add<MeshRenderer>(go);
         var ramp = Add<JumpRamp>(go);
         ramp.direction.localRotation = Quaternion.Euler(-10f, 0f, 0f);

@@ -2,7 +2,8 @@
 // bounds) in their transform's space; raycasts hit them by layer mask and skip the collider the ray
 // starts in; each fixed step a Rigidbody moves by its velocity under gravity, forces and drag, turns
 // by its angular velocity and honours constraints and isKinematic (MovePosition takes effect there);
-// where its collider comes to overlap another it is pushed out, and both get OnCollisionEnter.
+// where its collider comes to overlap another it is pushed out (a capsule by its true depth, so it
+// rests at its own height), settles flat on its underside or its back, and both get OnCollisionEnter.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,6 +63,12 @@ namespace UnityEngine
         internal bool Live => enabled && !destroyed && gameObject.activeInHierarchy;
         public Bounds bounds => transform.TransformBounds(LocalBox);
         public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
+        /// <summary>Half the collider's depth along a world direction, by its world bounding box.</summary>
+        internal virtual float Extent(Vector3 normal)
+        {
+            Vector3 e = bounds.extents;
+            return Mathf.Abs(normal.x) * e.x + Mathf.Abs(normal.y) * e.y + Mathf.Abs(normal.z) * e.z;
+        }
     }
 
     public class BoxCollider : Collider
@@ -90,6 +97,15 @@ namespace UnityEngine
                 size[direction] = Mathf.Max(height, radius * 2f);
                 return new Bounds(center, size);
             }
+        }
+        /// <summary>The capsule's true half depth along a world direction: its radius, plus its axis's part.</summary>
+        internal override float Extent(Vector3 normal)
+        {
+            Vector3 s = transform.lossyScale, axis = Vector3.zero;
+            axis[direction] = 1f;
+            float r = radius * Mathf.Max(Mathf.Abs(s[(direction + 1) % 3]), Mathf.Abs(s[(direction + 2) % 3]));
+            float half = Mathf.Max(height * 0.5f * Mathf.Abs(s[direction]), r);
+            return r + (half - r) * Mathf.Abs(Vector3.Dot(transform.rotation * axis, normal));
         }
     }
 
@@ -275,14 +291,12 @@ namespace UnityEngine
                         if (!a.Intersects(other.bounds)) continue;
                         Transform ot = other.transform;
                         Bounds box = other.LocalBox;
-                        Vector3 c = ot.InverseTransformPoint(a.center), e = a.extents, ls = ot.lossyScale;
-                        Quaternion inv = Quaternion.Inverse(ot.rotation);
+                        Vector3 c = ot.InverseTransformPoint(a.center), ls = ot.lossyScale;
                         Vector3 half = Vector3.zero;
                         for (int i = 0; i < 3; i++)
                         {
-                            Vector3 axis = Vector3.zero; axis[i] = e[i];
-                            Vector3 local = inv * axis;
-                            for (int j = 0; j < 3; j++) half[j] += Mathf.Abs(local[j]) / Mathf.Max(Mathf.Abs(ls[j]), 1e-6f);
+                            Vector3 axis = Vector3.zero; axis[i] = 1f;
+                            half[i] = mine.Extent(ot.rotation * axis) / Mathf.Max(Mathf.Abs(ls[i]), 1e-6f);
                         }
                         int axisIndex = -1; float push = float.MaxValue;
                         for (int i = 0; i < 3; i++)
@@ -301,11 +315,14 @@ namespace UnityEngine
                         b.transform.position += n * Mathf.Abs(push);
                         float into = Vector3.Dot(b.velocity, n);
                         if (into < 0f) b.velocity -= n * into;
-                        // Resting on a surface: contact friction settles the body on it, when it lies on its underside.
-                        if (n.y > 0.5f && Vector3.Dot(b.transform.up, n) > 0f)
+                        // Resting on a surface: contact friction settles the body flat on it, on its underside, or
+                        // on its back once it has nearly stopped turning, as a body resting on an end topples.
+                        bool onUnderside = Vector3.Dot(b.transform.up, n) > 0f;
+                        if (n.y > 0.5f && (onUnderside || b.angularVelocity.magnitude < 0.5f))
                         {
+                            Vector3 side = onUnderside ? b.transform.up : -b.transform.up;
                             b.angularVelocity *= 0.8f;
-                            b.transform.rotation = Quaternion.Slerp(b.transform.rotation, Quaternion.FromToRotation(b.transform.up, n) * b.transform.rotation, 0.2f);
+                            b.transform.rotation = Quaternion.Slerp(b.transform.rotation, Quaternion.FromToRotation(side, n) * b.transform.rotation, 0.2f);
                         }
                         var key = (mine, other);
                         now.Add(key); now.Add((other, mine));

@@ -32,7 +32,7 @@ public class GameOverTests : GameTest
     {
         Var.totalScore = 100;
         StartRace();
-        Rhythm(0.8f, 0.4f); // held through each take-off and flight: the boat lands upside down
+        Rhythm(1.2f, 0.3f); // held through each take-off and flight: the boat lands upside down
         Seconds(3);
         if (The.gameUI.missionScreen.open) Press("MissionScreen.CloseButton");
         Seconds(1);

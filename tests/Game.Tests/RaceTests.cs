@@ -44,10 +44,35 @@ public class RaceTests : GameTest
     public void HeldThroughAJumpTheBoatFlipsForCoinsAndLandingUpsideDownCrashes()
     {
         StartRace();
-        Rhythm(0.8f, 0.4f); // held through each take-off and flight
+        Rhythm(1.2f, 0.3f); // held through each take-off and flight
         Assert.True(Var.flipCount > 0);
         Assert.True(Var.scoreInRun >= Var.flipCount * Var.coinsPerFlip);
         Assert.True(The.player.crashed);
+        Assert.Equal(GameOverType.Crash, The.gameLogic.gameOverType);
+    }
+
+    [Fact]
+    public void ABoatTurnedOnAWaveIsGroundedAndOneOnItsBackOnTheWaterCrashes()
+    {
+        StartRace();
+        Seconds(1);
+        PlayerControl player = The.player;
+        // Laid on a wave's slope, turned 20 degrees from it: it comes to rest on the slope and its ground rays hit it.
+        Transform wave = Object.FindObjectsOfType<TrackPieceCollider>().Where(c => c.name == "Wave" && c.transform.position.z > player.transform.position.z + 20f).OrderBy(c => c.transform.position.z).First().transform;
+        player.transform.rotation = wave.rotation * Quaternion.Euler(20f, 0f, 0f);
+        player.transform.position = wave.position + wave.up * 1.2f;
+        player.body.velocity = player.body.angularVelocity = Vector3.zero;
+        Seconds(0.5f);
+        Assert.True(player.backGrounded && player.frontGrounded);
+        Assert.False(player.crashed);
+
+        // Laid on its back and tail on the flat water, as an over-turned flip lands: it crashes.
+        player.canFlip = true;
+        player.transform.rotation = Quaternion.Euler(140f, 0f, 0f);
+        player.transform.position = wave.parent.position + new Vector3(0f, 0.8f, 3f); // the wave piece's water, short of its wave
+        player.body.velocity = player.body.angularVelocity = Vector3.zero;
+        Seconds(1);
+        Assert.True(player.crashed);
         Assert.Equal(GameOverType.Crash, The.gameLogic.gameOverType);
     }
 

@@ -152,7 +152,7 @@ public class ShopTests : GameTest
     {
         Var.startingLevel = 2;
         StartRace();
-        Rhythm(0.8f, 0.4f); // held through each take-off and flight: the boat lands upside down
+        Rhythm(1.2f, 0.3f); // held through each take-off and flight: the boat lands upside down
         Assert.Equal(GameOverType.Crash, The.gameLogic.gameOverType);
         CollectRun();
         DuckyPopup popup = The.gameUI.specialBoatPopup;
