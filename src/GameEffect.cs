@@ -41,9 +41,9 @@ public class GameEffect : MonoBehaviour
 
     void OnDisable()
     {
-        // Every deactivation goes through Kill, so with the Destroy method an effect disabled from
-        // outside is destroyed as well.
-        Kill();
+        // With the Destroy method an effect disabled from outside is destroyed as well; with the
+        // Disable method it is already going inactive, and comes back with its parent.
+        if (destroyMethod == DestroyMethod.Destroy) Kill();
     }
 
     public virtual void Update()

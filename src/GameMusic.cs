@@ -1,8 +1,8 @@
 /*
  * Sets a music AudioSource's volume every frame as the product of its own volume, a fade factor
  * that coroutines ramp over time, and Rennotra.Prefs.musicVolume. Start registers the instance in
- * the static current field. A fade down to zero, or a call to Stop, destroys the whole GameObject
- * rather than just silencing it.
+ * the static current field. A new fade stops the one before it. A fade down to zero, or a call to
+ * Stop, destroys the whole GameObject rather than just silencing it.
  */
 using UnityEngine;
 
@@ -41,16 +41,19 @@ public class GameMusic : MonoBehaviour
         // StartFade restarts from silence, while FadeIn ramps up from whatever the fade value
         // currently is.
         fade = 0.0f;
+        StopAllCoroutines();
         StartCoroutine(Fade(1, duration));
     }
 
     public void FadeIn(float duration)
     {
+        StopAllCoroutines();
         StartCoroutine(Fade(1, duration));
     }
 
     public void FadeOut(float duration)
     {
+        StopAllCoroutines();
         StartCoroutine(Fade(0, duration));
     }
 

@@ -1,5 +1,5 @@
 // The scene's own helpers on the track and in the world: the ramp spawner, the shore's random decor,
-// and the music.
+// the effects and the music.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -34,6 +34,22 @@ public class WorldHelperTests : GameTest
     }
 
     [Fact]
+    public void AnEffectThatOnlyDisablesComesBackWithItsParentAndGoesAtItsLifetime()
+    {
+        Boot();
+        var parent = new GameObject("Parent");
+        var effect = new GameObject("Effect").AddComponent<GameEffect>();
+        effect.destroyMethod = GameEffect.DestroyMethod.Disable;
+        effect.transform.SetParent(parent.transform);
+        parent.SetActive(false);
+        parent.SetActive(true);
+        Assert.True(effect.gameObject.activeInHierarchy);
+        Seconds(1.1f);
+        Assert.False(effect.gameObject.activeSelf);
+        Assert.True(effect != null);
+    }
+
+    [Fact]
     public void TheMusicPlaysAtTheMusicVolumeAndFades()
     {
         Boot();
@@ -47,6 +63,12 @@ public class WorldHelperTests : GameTest
         Seconds(0.5f);
         Assert.InRange(source.volume, 0.2f, 0.3f);
         Seconds(0.6f);
+        Assert.Equal(0.5f, source.volume);
+
+        GameMusic.current.FadeOut(1f); // a fade in before the fade out ends keeps the music
+        Seconds(0.5f);
+        GameMusic.current.FadeIn(1f);
+        Seconds(1.1f);
         Assert.Equal(0.5f, source.volume);
 
         GameMusic.current.FadeOut(1f);
