@@ -218,6 +218,7 @@ public class Ads : MonoBehaviour {
                             case AdType.FreeUpgrade:
                                 if (UpgradeButton.freeUpgBtn != null) {
                                     UpgradeButton.freeUpgBtn.DisableFreeGraphics ();
+                                    UpgradeButton.freeUpgBtn.EnableFreeGraphics ();
                                 }
                                 break;
                             case AdType.TryBoat:

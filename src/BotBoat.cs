@@ -45,7 +45,7 @@ public class BotBoat : Pawn
 
     protected virtual void SetFlipChance()
     {
-        flipChance = 0.2f;
+        if (!isLeader) flipChance = 0.2f;
     }
 
     protected virtual void SetupSpeed()

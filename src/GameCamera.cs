@@ -36,6 +36,7 @@ public class GameCamera : MonoBehaviour
 
     bool fovZoom;
     Coroutine zoomFovCoroutine;
+    Coroutine boostParticleCoroutine;
     float defaultFov;
 
     private void Awake()
@@ -88,7 +89,12 @@ public class GameCamera : MonoBehaviour
                 break;
         }
 
-        StartCoroutine(BoostParticleSequence());
+        if (boostParticleCoroutine != null)
+        {
+            StopCoroutine(boostParticleCoroutine);
+        }
+
+        boostParticleCoroutine = StartCoroutine(BoostParticleSequence());
     }
 
     private IEnumerator BoostParticleSequence()

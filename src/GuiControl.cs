@@ -997,7 +997,7 @@ public class GuiControl : MonoBehaviour
 
 			fadeAnimator.SetTrigger("FadeToBlack");
 			debugText = debugConsloeText.text;
-			Debug.Log("score at game over: " + Var.scoreInRun);
+			Debug.Log("score at game over: " + The.gameLogic.scoreGained);
 
 			GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, "Game over. Track " + Var.startingLevel, "Type " + The.gameLogic.gameOverType.ToString(), "Double used " + The.gameLogic.usedDoubleScore.ToString(), (int)The.gameLogic.scoreGained);
 

@@ -924,10 +924,10 @@ public class PlayerControl : Pawn
                             Audio.PlayClip(boostSounds[0], 1f);
                             break;
                         case 2:
-                            Audio.PlayClip(boostSounds[1], 1f);
+                            Audio.PlayClip(boostSounds[Mathf.Min(1, boostSounds.Length - 1)], 1f);
                             break;
                         case 3:
-                            Audio.PlayClip(boostSounds[2], 1f);
+                            Audio.PlayClip(boostSounds[Mathf.Min(2, boostSounds.Length - 1)], 1f);
                             break;
                     }
 

@@ -18,12 +18,12 @@
        racerCount = 0;
      }
  
-     The.player.SetPosition(1 + racerCount);
- 
      if(!Var.tutorialCompleted)
      {
        racerCount = 0;
      }
+ 
+     The.player.SetPosition(1 + racerCount);
    }
  
    public void GenerateBoss()

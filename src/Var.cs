@@ -306,7 +306,7 @@ public class Var
     	bossLevel += amount;
     	bossLevel = Mathf.Clamp(bossLevel, 1, 10);
 
-    	maxReachedBossLevel = bossLevel;
+    	maxReachedBossLevel = Mathf.Max(maxReachedBossLevel, bossLevel);
     }
 
     public static void DecreaseBossLevel(int amount, bool decreaseMaxReached = false) {
@@ -456,13 +456,12 @@ public class Var
         if (File.Exists(Var.savePath))
         {
             var bformatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            Stream stream = File.Open(Var.savePath, FileMode.Open);
+            using (Stream stream = File.Open(Var.savePath, FileMode.Open))
+            {
+                SaveData data = (SaveData)bformatter.Deserialize(stream);
 
-            SaveData data = (SaveData)bformatter.Deserialize(stream);
-
-            data.ApplyData();
-
-            stream.Close();
+                data.ApplyData();
+            }
         }
         else
         {
@@ -581,10 +580,10 @@ public class Var
             Var.bossStartingLevel = RemoteSettings.GetInt("boss_starting_level", bossStartingLevel);
             Var.bossPricePerHour = RemoteSettings.GetInt("boss_price_hour", bossPricePerHour);
 
-            Var.bossEgyptTokenGoal = RemoteSettings.GetInt("boss_egypt_token_goal", tokenGoal);
-            Var.bossArcTokenGoal = RemoteSettings.GetInt("boss_arc_token_goal", tokenGoal);
-            Var.bossTropicalTokenGoal = RemoteSettings.GetInt("boss_tropical_token_goal", tokenGoal);
-            Var.bossChinaTokenGoal = RemoteSettings.GetInt("boss_china_token_goal", tokenGoal);
+            Var.bossEgyptTokenGoal = RemoteSettings.GetInt("boss_egypt_token_goal", bossEgyptTokenGoal);
+            Var.bossArcTokenGoal = RemoteSettings.GetInt("boss_arc_token_goal", bossArcTokenGoal);
+            Var.bossTropicalTokenGoal = RemoteSettings.GetInt("boss_tropical_token_goal", bossTropicalTokenGoal);
+            Var.bossChinaTokenGoal = RemoteSettings.GetInt("boss_china_token_goal", bossChinaTokenGoal);
 
             interstitialSmallGain = RemoteSettings.GetInt("interstitial_short_run_android", interstitialSmallGain);
             interstitialBigRaceBonus = RemoteSettings.GetInt("interstitial_long_run_bonus_android", interstitialBigRaceBonus);
@@ -595,11 +594,11 @@ public class Var
         if (File.Exists(Application.persistentDataPath + Var.shopSaveString))
         {
             var bformatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            Stream stream = File.Open(Application.persistentDataPath + Var.shopSaveString, FileMode.Open);
-
-            ShopData data = (ShopData)bformatter.Deserialize(stream);
-
-            stream.Close();
+            ShopData data;
+            using (Stream stream = File.Open(Application.persistentDataPath + Var.shopSaveString, FileMode.Open))
+            {
+                data = (ShopData)bformatter.Deserialize(stream);
+            }
 
             boughtShips = data.boughtShips;
 

@@ -139,9 +139,7 @@ namespace Localization
             }
 
             int index = -1;
-            int.TryParse(data[0], out index);
-
-            if (index == -1)
+            if (!int.TryParse(data[0], out index))
             {
                 Debug.LogError("Failed to parse suffix!");
                 return "";
@@ -152,9 +150,7 @@ namespace Localization
             string repStr = vars[index];
 
             int num = -1;
-            int.TryParse(repStr, out num);
-
-            if (num == -1)
+            if (!int.TryParse(repStr, out num))
             {
                 Debug.LogError("Failed to parse suffix!");
                 return "";

@@ -26,11 +26,10 @@ namespace Rennotra
 				return;
 			}
 			
-			// SceneManager.sceneCount counts scenes currently loaded, not every scene in the build
-			// settings, so only loaded scenes are logged.
-			for (var i = 0; i < SceneManager.sceneCount; i++)
+			// Every scene in the build settings is logged, loaded or not.
+			for (var i = 0; i < SceneManager.sceneCountInBuildSettings; i++)
 			{
-				Console.Log(SceneManager.GetSceneAt(i).name);
+				Console.Log(System.IO.Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(i)));
 			}
 
 			Console.instance.tempConsoleOutput = "All scenes listed";

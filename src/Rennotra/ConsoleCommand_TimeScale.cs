@@ -23,7 +23,7 @@ namespace Rennotra
 			// Both names are ten characters plus a space, so "time scale 0.5" leaves "0.5".
 			string subString = inputTxt.Remove(0, 11);
 
-			Time.timeScale = float.Parse(subString);
+			Time.timeScale = float.Parse(subString, System.Globalization.CultureInfo.InvariantCulture);
 			Console.instance.tempConsoleOutput = "Time scale set to " + Console.colorVariable + subString + Console.endFormat;
 		}
 	}

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement: scenes are built in code by a builder that the host
-// registers per name. LoadScene destroys the scene's objects (not DontDestroyOnLoad ones) at the end
-// of the frame and then runs the builder; statics survive.
+// registers per name; the registered scenes are the build's scene list. LoadScene destroys the
+// scene's objects (not DontDestroyOnLoad ones) at the end of the frame and then runs the builder;
+// statics survive.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +17,11 @@ namespace UnityEngine.SceneManagement
 
     public enum LoadSceneMode { Single, Additive }
 
+    public static class SceneUtility
+    {
+        public static string GetScenePathByBuildIndex(int buildIndex) => "Assets/" + SceneManager.BuildSceneName(buildIndex) + ".unity";
+    }
+
     public static class SceneManager
     {
         static readonly List<(string name, Action build)> builders = new List<(string, Action)>();
@@ -30,6 +36,9 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount => 1;
+        /// <summary>The build's scenes are the ones the host registered, in that order.</summary>
+        public static int sceneCountInBuildSettings => builders.Count;
+        internal static string BuildSceneName(int index) => builders[index].name;
         public static Scene GetActiveScene() => active;
         public static Scene GetSceneAt(int index) => active;
 
