@@ -253,9 +253,10 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
                     }
                 }
 
-                // Release is found by polling the mouse button; the speed from the last drag step
+                // Release is found by polling whether the mouse button is still held (its up event
+                // lasts one frame, which may run no physics step); the speed from the last drag step
                 // is kept as momentum.
-                if (Input.GetMouseButtonUp(0))
+                if (!Input.GetMouseButton(0))
                     Release();
             }
 
@@ -294,6 +295,8 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
             if (!element.gameObject)
             {
                 RemoveElement(element);
+                // The next element has moved down into this index.
+                i--;
                 continue;
             }
 
@@ -648,9 +651,12 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
 
     IEnumerator ScrollToElementCoroutine(int targetIndex, float spinDuration, float spinDistance, float delay)
     {
+        // Set before the wait, so a second call meanwhile is refused; a grab held now is let go,
+        // since the spin blocks input.
+        scrollingAnimation = true;
+        Release();
         yield return new WaitForSeconds(0.1f);
 
-        scrollingAnimation = true;
         scrollSpeed = 0f;
         JumpToElement(targetIndex);
         // Starting the offset at spinDistance makes the target appear that far away and then slide
@@ -706,6 +712,7 @@ public class InfiniScrollRect : MonoBehaviour, IPointerDownHandler
             return;
 
         grabbed = false;
+        touching = false;
     }
 
     public void OnPointerDown(PointerEventData eventData)

@@ -53,4 +53,21 @@ public class ScrollListTests : GameTest
         Assert.Equal(0f, X("Page2"), 3);
         Assert.Equal(-list.spacing, X("Page1"), 3);
     }
+
+    [Fact]
+    public void ReleasingThePointerOnAnyFrameLetsGoOfTheList()
+    {
+        Store();
+        // At 60 frames a second and a 0.02 s physics step, one frame in six runs no physics step;
+        // five frames a try release on each frame of the six in turn, and two frames run a step.
+        for (int i = 0; i < 6; i++)
+        {
+            Input.SetMouseButton(true);
+            list.OnPointerDown(null);
+            Program.Frames(3);
+            Input.SetMouseButton(false);
+            Program.Frames(2);
+            Assert.False(list.grabbed, "held after try " + i);
+        }
+    }
 }
