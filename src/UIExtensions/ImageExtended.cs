@@ -49,8 +49,18 @@ namespace UIExtensions
         private void GenerateSimpleSprite(VertexHelper vh, bool preserveAspect)
         {
             Rect pixelAdjustedRect = GetPixelAdjustedRect();
+            Vector2 spriteSize = sprite != null ? sprite.rect.size : Vector2.zero;
+            if (preserveAspect && spriteSize.x > 0f && spriteSize.y > 0f)
+            {
+                // Fits the sprite's aspect inside the rect, shrunk toward the pivot.
+                float scale = Mathf.Min(pixelAdjustedRect.width / spriteSize.x, pixelAdjustedRect.height / spriteSize.y);
+                pixelAdjustedRect = new Rect(pixelAdjustedRect.position + Vector2.Scale(pixelAdjustedRect.size - spriteSize * scale, rectTransform.pivot), spriteSize * scale);
+            }
 
             Vector4 v = new Vector4(pixelAdjustedRect.x, pixelAdjustedRect.y, pixelAdjustedRect.x + pixelAdjustedRect.width, pixelAdjustedRect.y + pixelAdjustedRect.height);
+
+            // The sprite's region of its texture (of its atlas when packed); the whole texture with no sprite.
+            Vector4 uv = sprite != null ? UnityEngine.Sprites.DataUtility.GetOuterUV(sprite) : new Vector4(0f, 0f, 1f, 1f);
 
             Color32 color32 = color;
             vh.Clear();
@@ -58,10 +68,10 @@ namespace UIExtensions
             // rect at the origin puts the bottom edge at -5..95 and the top at 5..105, a
             // parallelogram leaning right; skew.y lowers the left edge and raises the right one
             // the same way.
-            vh.AddVert(new Vector3(v.x - skew.x, v.y - skew.y), color32, new Vector2(0f, 0f));
-            vh.AddVert(new Vector3(v.x + skew.x, v.w - skew.y), color32, new Vector2(0f, 1f));
-            vh.AddVert(new Vector3(v.z + skew.x, v.w + skew.y), color32, new Vector2(1f, 1f));
-            vh.AddVert(new Vector3(v.z - skew.x, v.y + skew.y), color32, new Vector2(1f, 0f));
+            vh.AddVert(new Vector3(v.x - skew.x, v.y - skew.y), color32, new Vector2(uv.x, uv.y));
+            vh.AddVert(new Vector3(v.x + skew.x, v.w - skew.y), color32, new Vector2(uv.x, uv.w));
+            vh.AddVert(new Vector3(v.z + skew.x, v.w + skew.y), color32, new Vector2(uv.z, uv.w));
+            vh.AddVert(new Vector3(v.z - skew.x, v.y + skew.y), color32, new Vector2(uv.z, uv.y));
 
             vh.AddTriangle(0, 1, 2);
             vh.AddTriangle(2, 3, 0);
