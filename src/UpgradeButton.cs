@@ -203,6 +203,7 @@ public class UpgradeButton : MonoBehaviour {
 			case UpgradeType.FuelCapacity:
 
 				Audio.PlayClip(The.resources.sounds.upgrade);
+				Var.boostLevel ++;
 
 				break;
 
@@ -212,7 +213,7 @@ public class UpgradeButton : MonoBehaviour {
 				Var.boostLevel ++;
 				Var.timesUpgradedInLevel = Mathf.Min (Var.timesUpgradedInLevel + 1, 5);
 
-				GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete, "Coin Value Upgraded", Var.boostLevel);
+				GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete, "Flip Boost Upgraded", Var.boostLevel);
 
 				if (fromAd) {
 					Analytics.CustomEvent("upgradeAd_complete", new Dictionary<string, object>() {

@@ -39,6 +39,15 @@ public class StoreTests : GameTest
     }
 
     [Fact]
+    public void AFuelCapacityUpgradeTakesItsPriceAndRaisesTheTankLevel()
+    {
+        Menu(1000);
+        Upgrade(UpgradeType.FlipBoost).type = UpgradeType.FuelCapacity;
+        Press("FlipBoostButton UpgradeButton.BuyUpgrade");
+        Assert.Equal((800d, 2), (Var.totalScore, Var.boostLevel));
+    }
+
+    [Fact]
     public void TooFewCoinsOpenTheCoinsOfferWhichSellsTheMissingCoinsForGems()
     {
         Menu(150, 10);
