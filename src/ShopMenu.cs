@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Analytics;
@@ -103,6 +104,7 @@ public class ShopMenu : MenuScreen
         {
             if (!Var.boughtShips.Contains(skin.name) && Var.totalGems >= skin.price)
             {
+                hasNewShips = true;
                 break;
             }
         }
@@ -283,7 +285,8 @@ public class ShopMenu : MenuScreen
 
     public void Refresh()
     {
-        if (!skinsHaveGenerated)
+        // Laid out again when a secret boat has been won or lost since, so its card shows or goes.
+        if (!skinsHaveGenerated || shipCount != The.gameLogic.shipSkins.Count(skin => !skin.isSecret || Var.boughtShips.Contains(skin.name)))
         {
             ClearSkins();
             shipCount = 0;
@@ -312,6 +315,8 @@ public class ShopMenu : MenuScreen
                 RectTransform titleTransform = (RectTransform)title.rectTransform;
                 titleTransform.anchoredPosition3D = new Vector3(startAt.x, startAt.y + offset.y - cardGapSize.y, 0);
                 titleTransform.gameObject.SetActive(true);
+                // Titles and the background are cleared with the empty cards.
+                generatedEmptyCards.Add(titleTransform);
 
                 offset.x = 0;
                 offset.y -= titleTransform.sizeDelta.y + cardGapSize.y;
@@ -319,6 +324,7 @@ public class ShopMenu : MenuScreen
                 if (i == 0)
                 {
                     bg = CreateSectionBackground(skinHolderRect, new Vector2(0, titleTransform.anchoredPosition.y), 100);
+                    generatedEmptyCards.Add(bg);
                 }
 
                 foreach (ShipSkin skin in The.gameLogic.shipSkins)

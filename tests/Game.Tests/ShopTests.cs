@@ -75,6 +75,19 @@ public class ShopTests : GameTest
     }
 
     [Fact]
+    public void ASecretBoatWonAfterTheShopWasOpenedHasItsCardAtTheNextOpening()
+    {
+        OpenShop(0);
+        Press("ShopMenu.BackButton");
+        The.gameLogic.UnlockSkin(The.gameLogic.GetSkinByName("BossBoat"));
+        Press("MainMenu.OpenShopButton");
+        Seconds(1);
+        Assert.Single(Object.FindObjectsOfType<ShopSmallCard>(), c => c.name == "BossBoat");
+        // Its section is laid out once, its old title gone.
+        Assert.Single(Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.name == ShipSkin.CollectionType.Powerboat.ToString());
+    }
+
+    [Fact]
     public void TooFewGemsOpensTheOfferForTheMissingGemsAndTakesNothing()
     {
         OpenShop(50);
