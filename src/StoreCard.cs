@@ -101,6 +101,11 @@ public class StoreCard : MonoBehaviour
     {
         if (data == null) return;
 
+        // The previous boat's material copies go with it.
+        foreach (var rend in rends)
+        {
+            if (rend) foreach (var m in rend.materials) Destroy(m);
+        }
         rends.Clear();
 
         gemsRewardHolder.gameObject.SetActive(false);
