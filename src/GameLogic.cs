@@ -98,6 +98,7 @@ public class GameLogic : MonoBehaviour
         Var.mysteryBoxCollected = false;
 
         BotBoat.difficultyLevel = 0;
+        BotBoat.started = false;
     }
 
     private void Start()

@@ -759,6 +759,8 @@ public class GuiControl : MonoBehaviour
 
 	public void CloseGame()
 	{
+		// Killing the process sends no pause, so the game saves first.
+		Var.SaveData();
 		System.Diagnostics.Process.GetCurrentProcess().Kill();
 	}
 
