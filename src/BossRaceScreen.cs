@@ -253,7 +253,9 @@ public class BossRaceScreen : MenuScreen
             timerText.gameObject.SetActive(true);
             if (timerCoroutine == null)
             {
-                timerCoroutine = StartCoroutine(IncrementTimer());
+                Coroutine timer = StartCoroutine(IncrementTimer());
+                // The first tick's Refresh may have started the timer already.
+                if (timerCoroutine == null) timerCoroutine = timer; else StopCoroutine(timer);
             }
         }
         else

@@ -146,7 +146,7 @@ public class OfflineBonus : MonoBehaviour
         {
             t += Time.unscaledDeltaTime * (1.0f / 0.925f);
 
-            Var.totalScore = (int)Mathf.Lerp((float)origScore, (float)goalPoints, t);
+            Var.totalScore = origScore + (goalPoints - origScore) * Mathf.Clamp01(t);
             pointsGained.text = Rennotra.Math.Math.GetNumberWithSuffix((int)Mathf.Lerp((float)pointsToGain, 0, t), 1, false, Var.suffixSize);
 
             The.gameUI.Refresh();

@@ -144,7 +144,7 @@ public class RewardScreen : MenuScreen
 					else if (Var.secondCurrencyRecievedDaily + Var.minSecondReward < Var.maxDailySecondCurrency && UnityEngine.Random.value > 0.5f)
 					{
 						currencyType = CurrencyType.Secondary;
-                        reward = (int)Mathf.Min(Var.maxDailySecondCurrency - Var.secondCurrencyRecievedDaily, Mathf.Round(UnityEngine.Random.Range(Var.minSecondReward, Var.maxSecondReward)) / 10) * 10;
+                        reward = (int)(Mathf.Min(Var.maxDailySecondCurrency - Var.secondCurrencyRecievedDaily, Mathf.Round(UnityEngine.Random.Range(Var.minSecondReward, Var.maxSecondReward))) / 10) * 10;
                         Analytics.CustomEvent("doubleUp_shown", new Dictionary<string, object>
                         {
                             { "currency", "gems" }

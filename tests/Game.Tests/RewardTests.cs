@@ -74,6 +74,21 @@ public class RewardTests : GameTest
         Assert.Equal(before + first + second, Wealth());
     }
 
+    [Fact]
+    public void ALaterBoxDrawsNoMoreGemsThanTheDayHasLeft()
+    {
+        BootToMainMenu();
+        Var.luckyFindCountTotal = Screen.startingRewards.Length + 1;
+        Var.maxSecondReward = 50;
+        for (int i = 0; i < 20; i++)
+        {
+            Var.secondCurrencyRecievedDaily = Var.maxDailySecondCurrency - 15;
+            MenuScreen.Open(Screen);
+            Assert.InRange(Var.secondCurrencyRecievedDaily, Var.maxDailySecondCurrency - 15, Var.maxDailySecondCurrency);
+            Screen.Close(false);
+        }
+    }
+
     [Theory]
     [InlineData(GameOverType.WinRace, "RewardScreen.CollectButton", 1)]
     [InlineData(GameOverType.WinRace, "RewardScreen.CollectDoubleButton", 2)]
