@@ -106,7 +106,7 @@ public class GameOverScreen : MenuScreen {
 			if(Var.tutorialCompleted)
 			{
 				//Create new incoming interstitial
-				float normalisedDist = The.player.transform.position.z / (float)Var.levelCompleteDistance;
+				float normalisedDist = (The.player.transform.position.z - Var.levelDistanceStart) / (float)Var.levelCompleteDistance;
 
 				int gainAmount = Var.interstitialGain0to20;
 				if(normalisedDist < 0.2f)
@@ -518,7 +518,7 @@ public class GameOverScreen : MenuScreen {
 		The.gameUI.ClickFeedback();
 		if(The.gameLogic.coinsCollected) return;
 
-		CollectScore(true);
+		CollectScore(false);
 	}
 
 	// Call this when collecting points with gaining double score.

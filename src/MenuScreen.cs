@@ -204,14 +204,14 @@ public class MenuScreen : MonoBehaviour
     {
         TestWhipeCurrentMenu(whipeCurrentMenu);
         MenuScreen target = screens.FirstOrDefault(s => s.gameObject.name == targetMenuName);
-        target?.Close();
+        target?.Close(useAnimation);
     }
 
     public static void Close(MenuScreen targetMenu, bool whipeCurrentMenu = false, bool useAnimation = true)
     {
         TestWhipeCurrentMenu(whipeCurrentMenu);
         MenuScreen target = screens.FirstOrDefault(s => s == targetMenu);
-        target?.Close();
+        target?.Close(useAnimation);
     }
 
     public static void CloseAll(bool whipeCurrentMenu = false, bool useAnimation = true)

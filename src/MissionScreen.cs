@@ -320,6 +320,7 @@ public class MissionScreen : MenuScreen
 
                 yield return new WaitForSecondsRealtime(0.5f);
 
+                CheckNewMissions();
                 HardRefresh();
 
                 yield return new WaitForSecondsRealtime(0.5f);

@@ -55,6 +55,7 @@ public class RateUs : MenuScreen
 
         preRateBottom.SetActive(true);
         postRateBottom.SetActive(false);
+        rated = false;
         cancelButton.gameObject.SetActive(false);
         LeanTween.delayedCall(3f, () =>
         {

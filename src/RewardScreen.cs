@@ -153,7 +153,7 @@ public class RewardScreen : MenuScreen
 					else if (Var.secondCurrencyRecievedDaily + Var.minSecondReward >= Var.maxDailySecondCurrency && (UnityEngine.Random.value * 100) < Var.luckyFindExtraGemsChance)
 					{
 						currencyType = CurrencyType.Secondary;
-                        reward = (int)Mathf.Round(UnityEngine.Random.Range(5, 10)/5) * 5;
+                        reward = (int)Mathf.Round(UnityEngine.Random.Range(5, 10) / 5f) * 5;
                         Analytics.CustomEvent("doubleUp_shown", new Dictionary<string, object>
                         {
                             { "currency", "gems" }
@@ -178,7 +178,7 @@ public class RewardScreen : MenuScreen
                     switch (currencyType)
                     {
                         case CurrencyType.Primary:
-                            double currentTotal = (System.Int32)(Var.totalScore - (System.Int32)Var.scoreInRun) + reward;
+                            double currentTotal = System.Math.Floor(Var.totalScore - (System.Int32)Var.scoreInRun) + reward;
                             The.gameUI.primaryCurrencyText.text = Math.GetNumberWithSuffix(currentTotal, 2, false, Var.suffixSize, false, RoundingType.Down);
                             Var.totalScore += reward;
                             Var.SaveData();
@@ -351,7 +351,7 @@ public class RewardScreen : MenuScreen
                 switch (currencyType)
                 {
                     case CurrencyType.Primary:
-                        The.gameLogic.StartCoroutine(CoinFlyEffect(currencyRewardsHolder.position, The.gameUI.currencyParticle, (System.Int32)(Var.totalScore - Var.scoreInRun) - counted, reward, The.gameUI.primaryCurrencyText, The.gameUI.primaryCurencyImage.transform, currencyType));
+                        The.gameLogic.StartCoroutine(CoinFlyEffect(currencyRewardsHolder.position, The.gameUI.currencyParticle, System.Math.Floor(Var.totalScore - Var.scoreInRun) - counted, reward, The.gameUI.primaryCurrencyText, The.gameUI.primaryCurencyImage.transform, currencyType));
                         Var.totalScore += reward - counted;
                         Var.SaveData();
                         break;
@@ -372,7 +372,7 @@ public class RewardScreen : MenuScreen
 
                 if (Var.scoreInRun > 0)
                 {
-                    The.gameLogic.StartCoroutine(CoinFlyEffect(coinValueText.transform.position, The.gameUI.currencyParticle, (System.Int32)(Var.totalScore - Var.scoreInRun), Var.scoreInRun, The.gameUI.primaryCurrencyText, The.gameUI.primaryCurencyImage.transform, CurrencyType.Primary));
+                    The.gameLogic.StartCoroutine(CoinFlyEffect(coinValueText.transform.position, The.gameUI.currencyParticle, System.Math.Floor(Var.totalScore - Var.scoreInRun), Var.scoreInRun, The.gameUI.primaryCurrencyText, The.gameUI.primaryCurencyImage.transform, CurrencyType.Primary));
                 }
                 if (Var.gemsInRun > 0)
                 {

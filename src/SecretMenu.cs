@@ -42,9 +42,9 @@ public class SecretMenu : MonoBehaviour
     }
     public void SecretButtonClick()
     {
-        if (clickCount <= clicksNeeded)
+        clickCount++;
+        if (clickCount < clicksNeeded)
         {
-            clickCount++;
             return;
         }
 

@@ -66,7 +66,7 @@ public class MenuTests : GameTest
     {
         BootToMainMenu();
         Press("MainMenu.OpenOptionsButton");
-        for (int i = 0; i < 11; i++) Press("OptionsMenu.SecretMenuButton");
+        for (int i = 0; i < 9; i++) Press("OptionsMenu.SecretMenuButton");
         Assert.False(SecretMenu.instance.secretMenu.activeSelf);
         Press("OptionsMenu.SecretMenuButton");
         Assert.True(SecretMenu.instance.secretMenu.activeSelf);
