@@ -48,6 +48,8 @@ public class BossRaceScreen : MenuScreen
 
     public override void Back()
     {
+        // The back key waits, as the back button does, while a race starts or a sequence runs.
+        if (!backButton.interactable) return;
 
         Var.currentBoss = null;
         if (timerCoroutine != null)

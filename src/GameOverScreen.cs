@@ -97,6 +97,9 @@ public class GameOverScreen : MenuScreen {
 	// Shows the game over screen upon player death or win.
 	public void ShowGameOver(GameOverType type, bool showInt = true)
 	{
+		// A game over already shown is not counted again (a double tap, a late interstitial).
+		if(open) return;
+
 		bool showBuyBoatButton = false;
 		bool showAd = false;
 		if(showInt)

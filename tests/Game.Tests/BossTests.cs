@@ -47,6 +47,7 @@ public class BossTests : GameTest
         Press("BossRaceScreen.FreeRaceButton");
         Assert.Equal(Var.FREE_RACE_MAX - 1, Var.availableFreeRaces);
         Assert.Single(AndroidNotifications.scheduled);
+        Input.PressKey(KeyCode.Escape); // the back key waits for the race
         Seconds(4);
         Assert.Same(The.gameLogic.bosses[0].level, The.world.currentlevel);
         Press("GuiControl.StartGame");

@@ -15,7 +15,11 @@ public class GameOverTests : GameTest
     public void CollectAfterAWonRaceAddsTheRunOnceAndPlaysTheNextStage()
     {
         StartRace();
-        EndRace();
+        FinishRace();
+        Seconds(2);
+        Press("MissionScreen.CloseButton");
+        Press("MissionScreen.CloseButton"); // a double tap shows the game over once
+        Seconds(1);
         Assert.Equal(GameOverType.WinRace, The.gameLogic.gameOverType);
         double run = Var.scoreInRun;
         Press("GameOverScreen.CollectScoreButton");
