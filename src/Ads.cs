@@ -217,6 +217,8 @@ public class Ads : MonoBehaviour {
                                 break;
                             case AdType.FreeUpgrade:
                                 if (UpgradeButton.freeUpgBtn != null) {
+                                    // The request spent the offer but left its graphics up, so they are reset
+                                    // first; EnableFreeGraphics then restores the offer itself.
                                     UpgradeButton.freeUpgBtn.DisableFreeGraphics ();
                                     UpgradeButton.freeUpgBtn.EnableFreeGraphics ();
                                 }
