@@ -303,19 +303,19 @@ public class PlayerControl : Pawn
 
         if (crashed || The.gameLogic.gameState == GameState.GameOver || The.gameLogic.gameState == GameState.GameOverCoinsCollected)
         {
-            bool booo = true;
+            bool slowDown = true;
             if (The.gameLogic.gameOverType == GameOverType.LoseRace || The.gameLogic.gameOverType == GameOverType.WinRace)
             {
                 if (The.finishline)
                 {
                     if (transform.position.z < The.finishline.transform.position.z + 20f)
                     {
-                        booo = false;
+                        slowDown = false;
                     }
                 }
             }
 
-            if (booo)
+            if (slowDown)
             {
                 StopEngineSound();
 
@@ -442,9 +442,9 @@ public class PlayerControl : Pawn
         canBob = false;
 
         RollDirection rollDir = RollDirection.None;
-        GameEffect cog1 = (GameEffect)Instantiate(The.resources.effects.waterSplashBig, new Vector3(transform.position.x, groundHeight, transform.position.z), Quaternion.Euler(0f, direction, 0f));
-        cog1.transform.SetParent(transform);
-        cog1.SetParticleColor(The.world.particleGradient);
+        GameEffect sinkSplash = (GameEffect)Instantiate(The.resources.effects.waterSplashBig, new Vector3(transform.position.x, groundHeight, transform.position.z), Quaternion.Euler(0f, direction, 0f));
+        sinkSplash.transform.SetParent(transform);
+        sinkSplash.SetParticleColor(The.world.particleGradient);
         float rDir = Random.value;
 
         if (rDir > 0.65f)
@@ -476,9 +476,9 @@ public class PlayerControl : Pawn
 
         body.MovePosition(body.position + new Vector3(0f, 0.2f, 0f));
         body.velocity = new Vector3(body.velocity.x, 14f, oldSpeed * 0.5f);
-        GameEffect cog2 = (GameEffect)Instantiate(The.resources.effects.unsinkWater, transform.position, Quaternion.Euler(0f, direction, 0f));
-        cog2.transform.SetParent(transform);
-        cog2.SetParticleColor(The.world.particleGradient);
+        GameEffect unsinkSplash = (GameEffect)Instantiate(The.resources.effects.unsinkWater, transform.position, Quaternion.Euler(0f, direction, 0f));
+        unsinkSplash.transform.SetParent(transform);
+        unsinkSplash.SetParticleColor(The.world.particleGradient);
 
         float roll = 0f;
         float rollMult = 0f;
@@ -931,9 +931,9 @@ public class PlayerControl : Pawn
                             break;
                     }
 
-                    GameEffect cog = (GameEffect)Instantiate(The.resources.effects.waterSplashPerfect, transform.position, Quaternion.Euler(0f, direction, 0f));
-                    cog.transform.SetParent(transform);
-                    cog.SetParticleColor(The.world.particleGradient);
+                    GameEffect perfectSplash = (GameEffect)Instantiate(The.resources.effects.waterSplashPerfect, transform.position, Quaternion.Euler(0f, direction, 0f));
+                    perfectSplash.transform.SetParent(transform);
+                    perfectSplash.SetParticleColor(The.world.particleGradient);
 
                     if (flipCount >= 10)
                     {
