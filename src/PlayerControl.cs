@@ -68,7 +68,7 @@ public class PlayerControl : Pawn
     {
         base.FixedUpdate();
 
-        if ((bool)midAirSource.source)
+        if (midAirSource.source)
         {
             midAirSource.source.enabled = inAir && The.gameLogic.gameState != GameState.GameOver && The.gameLogic.gameState != GameState.GameOverCoinsCollected;
             midAirVolume = 0.1f + Mathf.Clamp(Mathf.Abs(body.velocity.y) * 0.01f, 0f, 0.4f);
@@ -157,7 +157,7 @@ public class PlayerControl : Pawn
                             {
                                 int scrWidth = UnityEngine.Screen.width;
                                 int scrHeight = UnityEngine.Screen.height;
-                                float aspectRatio = (float)scrWidth / (float)scrHeight;
+                                float aspectRatio = (float)scrWidth / scrHeight;
                                 touchDelta = (touchPos - oldTouchPos) * aspectRatio * Time.fixedDeltaTime;
                                 if (inAir) { direction += (touchDelta.x * Time.fixedDeltaTime * Var.airControlSensitivity); }
                                 else { direction += (touchDelta.x * Time.fixedDeltaTime * Var.controlSensitivity); }
@@ -442,7 +442,7 @@ public class PlayerControl : Pawn
         canBob = false;
 
         RollDirection rollDir = RollDirection.None;
-        GameEffect sinkSplash = (GameEffect)Instantiate(The.resources.effects.waterSplashBig, new Vector3(transform.position.x, groundHeight, transform.position.z), Quaternion.Euler(0f, direction, 0f));
+        GameEffect sinkSplash = Instantiate(The.resources.effects.waterSplashBig, new Vector3(transform.position.x, groundHeight, transform.position.z), Quaternion.Euler(0f, direction, 0f));
         sinkSplash.transform.SetParent(transform);
         sinkSplash.SetParticleColor(The.world.particleGradient);
         float rDir = Random.value;
@@ -476,7 +476,7 @@ public class PlayerControl : Pawn
 
         body.MovePosition(body.position + new Vector3(0f, 0.2f, 0f));
         body.velocity = new Vector3(body.velocity.x, 14f, oldSpeed * 0.5f);
-        GameEffect unsinkSplash = (GameEffect)Instantiate(The.resources.effects.unsinkWater, transform.position, Quaternion.Euler(0f, direction, 0f));
+        GameEffect unsinkSplash = Instantiate(The.resources.effects.unsinkWater, transform.position, Quaternion.Euler(0f, direction, 0f));
         unsinkSplash.transform.SetParent(transform);
         unsinkSplash.SetParticleColor(The.world.particleGradient);
 
@@ -651,7 +651,7 @@ public class PlayerControl : Pawn
 
         normalSpeed = playerStartingSpeed;
 
-        if ((bool)midAirSource.source)
+        if (midAirSource.source)
         {
             midAirSource.source.enabled = false;
             midAirSource.source.clip = The.resources.sounds.midAir;
@@ -871,7 +871,7 @@ public class PlayerControl : Pawn
                     BoatPower boostPower = currentSkin.GetSpecificPower(BoatPower.Type.Boost);
 
                     LeanTween.cancel(boostID);
-                    perfectBoost = (float)The.gameLogic.perfectBoostValues[Mathf.Clamp(flipCount, 0, The.gameLogic.perfectBoostValues.Length - 1)] * boostMultiplier * landingExecution * 10f;
+                    perfectBoost = The.gameLogic.perfectBoostValues[Mathf.Clamp(flipCount, 0, The.gameLogic.perfectBoostValues.Length - 1)] * boostMultiplier * landingExecution * 10f;
 
                     if (boostPower != null)
                     {
@@ -931,7 +931,7 @@ public class PlayerControl : Pawn
                             break;
                     }
 
-                    GameEffect perfectSplash = (GameEffect)Instantiate(The.resources.effects.waterSplashPerfect, transform.position, Quaternion.Euler(0f, direction, 0f));
+                    GameEffect perfectSplash = Instantiate(The.resources.effects.waterSplashPerfect, transform.position, Quaternion.Euler(0f, direction, 0f));
                     perfectSplash.transform.SetParent(transform);
                     perfectSplash.SetParticleColor(The.world.particleGradient);
 
