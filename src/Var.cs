@@ -365,7 +365,7 @@ public class Var
 
     public static double GetUpgradePrice(int lvl)
     {
-        return (System.Math.Round((200 * System.Math.Pow((double)lvl, 1d)) / 5)) * 5;
+        return (System.Math.Round((200 * System.Math.Pow(lvl, 1d)) / 5)) * 5;
     }
 
     public static float GetBoostVal(int lvl)
@@ -375,12 +375,12 @@ public class Var
         float val = 0;
         if (lvl < 50)
         {
-             val = (float)(10 * Mathf.Pow((float)lvl, 0.2f));
+             val = 10 * Mathf.Pow(lvl, 0.2f);
         }
         else {
-            val = (float) (10 * (Mathf.Pow((float) lvl, 0.15f) + 0.38f) );
+            val = 10 * (Mathf.Pow(lvl, 0.15f) + 0.38f);
         }
-        if ((bool)(UnityEngine.Object)The.player && (bool)(UnityEngine.Object)The.player.currentSkin)
+        if (The.player && The.player.currentSkin)
         {
             BoatPower bp = The.player.currentSkin.GetSpecificPower(BoatPower.Type.Boost);
             if (bp != null)
@@ -399,11 +399,11 @@ public class Var
     {
         if (lvl < 51)
         {
-            return 0.5f * Mathf.Pow((float)lvl, 0.45f) + 0.5f;
+            return 0.5f * Mathf.Pow(lvl, 0.45f) + 0.5f;
         }
         else
         {
-            return 0.5f * Mathf.Pow((float)lvl, 0.45f) + 0.5f;
+            return 0.5f * Mathf.Pow(lvl, 0.45f) + 0.5f;
         }
     }
 
