@@ -392,7 +392,7 @@ public class Var
     }
 
     public static float GetEarningsMultiplier(int lvl) {
-    	return MAX_BOSS_UNPASSABLE_PERC + lvl * 0.1f;
+    	return 0.9f + lvl * 0.1f;
     }
 
     public static float GetSpeedMultiplier(int lvl)
