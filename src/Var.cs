@@ -467,7 +467,7 @@ public class Var
         {
 
             selectedShipName = PlayerPrefs.GetString("selectedShipName", defaultAndroidShip);
-            recievedUpdate2 = Var.recievedUpdate2 = Prefs.GetBool("recievedUpdate2", false);
+            recievedUpdate2 = Prefs.GetBool("recievedUpdate2", false);
             bestEndOfRunScore = Prefs.GetDouble("bestEndOfRunScore", 0);
             bestFlipsInRun = PlayerPrefs.GetInt("bestFlipsInRun", 0);
             perfectLandingStreak = PlayerPrefs.GetInt("perfectLandingStreak", 0);
