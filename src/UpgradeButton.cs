@@ -169,10 +169,10 @@ public class UpgradeButton : MonoBehaviour {
 	{
 		double remainingPoints = price - Var.totalScore;
 		float pointValue = Var.GetEarningsMultiplier(Var.earningLevel) * Var.coinsConversionFactor;
-		int add = (int) Mathf.Ceil((float) remainingPoints / pointValue);
-		int gemAmount = (int) (add * pointValue);
+		int gemCost = (int) Mathf.Ceil((float) remainingPoints / pointValue);
+		int coinAmount = (int) (gemCost * pointValue);
 
-		The.gameUI.offerPopup.Setup(CurrencyType.Primary, gemAmount, add);
+		The.gameUI.offerPopup.Setup(CurrencyType.Primary, coinAmount, gemCost);
 	}
 
 	public void AddUpgrade (bool fromAd = false) {
