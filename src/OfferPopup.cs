@@ -165,7 +165,7 @@ public class OfferPopup : MenuScreen
 
                     else
                     {
-                        OfferData prevOffer = The.shopMenu.gemOffers[0];
+                        OfferData gemOffer = The.shopMenu.gemOffers[0];
 
                         prevRewardType = currencyType;
                         prevRewardAmount = rewardAmount;
@@ -175,7 +175,7 @@ public class OfferPopup : MenuScreen
                         hasPrevOffer = true;
 
                         StartCoroutine(
-                            ChangeOffer(CurrencyType.Secondary, prevOffer.gems, 0, prevOffer.purchaseIdAndroid)
+                            ChangeOffer(CurrencyType.Secondary, gemOffer.gems, 0, gemOffer.purchaseIdAndroid)
                         );
                     }
 
