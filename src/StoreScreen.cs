@@ -226,8 +226,8 @@ public class StoreScreen : MenuScreen
         }
         else
         {
-            long superClock = (DateTime.Now.ToFileTime() - lastClock) / 10000000;
-            return Mathf.Min(24, superClock / 3600f);
+            long elapsedSeconds = (DateTime.Now.ToFileTime() - lastClock) / 10000000;
+            return Mathf.Min(24, elapsedSeconds / 3600f);
         }
     }
 
