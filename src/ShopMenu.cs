@@ -312,7 +312,7 @@ public class ShopMenu : MenuScreen
                 Text title = Instantiate(sectionTitleTemplate, skinHolderRect);
                 title.gameObject.name = collections[i];
                 title.text = sectionText;
-                RectTransform titleTransform = (RectTransform)title.rectTransform;
+                RectTransform titleTransform = title.rectTransform;
                 titleTransform.anchoredPosition3D = new Vector3(startAt.x, startAt.y + offset.y - cardGapSize.y, 0);
                 titleTransform.gameObject.SetActive(true);
                 // Titles and the background are cleared with the empty cards.

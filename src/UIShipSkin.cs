@@ -142,7 +142,7 @@ public class UIShipSkin : MonoBehaviour
         // Show bouncy effect
         if (buyEffect)
         {
-            ParticleSystem instance = (ParticleSystem)Instantiate(buyEffect, buyEffect.transform);
+            ParticleSystem instance = Instantiate(buyEffect, buyEffect.transform);
             instance.transform.SetParent(transform.parent);
             instance.gameObject.SetActive(true);
         }

@@ -41,7 +41,7 @@ public class WorldToCanvasRect : MonoBehaviour
             vectorTarget = transformTarget.position;
         }
 
-        Vector2 pos = Rennotra.UI.UI.WorldToCanvas(rect, vectorTarget, (RectTransform)canvasRect, clamp);
+        Vector2 pos = Rennotra.UI.UI.WorldToCanvas(rect, vectorTarget, canvasRect, clamp);
         rect.anchoredPosition = pos;
     }
 }
