@@ -113,7 +113,7 @@ public class BossRaceScreen : MenuScreen
         The.gameUI.ClickFeedback();
         if (Var.availableFreeRaces > 0)
         {
-            if (Var.availableFreeRaces == 3)
+            if (Var.availableFreeRaces == Var.FREE_RACE_MAX)
             {
                 SetNewRaceTime();
                 GameLogic.ScheduleNotifiaction("BOSS RACE AVAILABLE! \u26F5 🛥️", Var.minutesToNewBossRace / 60.0f, Color.blue, "FLIPPY RACE");
@@ -135,7 +135,7 @@ public class BossRaceScreen : MenuScreen
         {
             Var.totalGems -= racePrice;
             The.gameUI.RefreshCurrency();
-            Var.availableFreeRaces = 3;
+            Var.availableFreeRaces = Var.FREE_RACE_MAX;
             Var.SaveData();
             GameLogic.ClearNotifications();
             StartCoroutine(TriesBoughtSequence());
@@ -250,7 +250,7 @@ public class BossRaceScreen : MenuScreen
 
         fullText.gameObject.SetActive(false);
         timerText.gameObject.SetActive(false);
-        if (Var.availableFreeRaces < 3)
+        if (Var.availableFreeRaces < Var.FREE_RACE_MAX)
         {
             timerText.gameObject.SetActive(true);
             if (timerCoroutine == null)
@@ -344,7 +344,7 @@ public class BossRaceScreen : MenuScreen
             }
             else
             {
-                Var.availableFreeRaces = 3;
+                Var.availableFreeRaces = Var.FREE_RACE_MAX;
                 Refresh();
                 Var.SaveData();
                 break;

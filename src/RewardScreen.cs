@@ -132,7 +132,7 @@ public class RewardScreen : MenuScreen
                 else
                 {
                     //Toss a coin to decide if we get gas can, gems, or coins.
-					if (Var.BossRaceAvailable() && Var.availableFreeRaces < 3 && UnityEngine.Random.value * 100 < Var.gasCanChance)
+					if (Var.BossRaceAvailable() && Var.availableFreeRaces < Var.FREE_RACE_MAX && UnityEngine.Random.value * 100 < Var.gasCanChance)
 					{
 						currencyType = CurrencyType.GasCan;
 						reward = 1;
