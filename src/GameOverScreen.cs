@@ -109,7 +109,7 @@ public class GameOverScreen : MenuScreen {
 			if(Var.tutorialCompleted)
 			{
 				//Create new incoming interstitial
-				float normalisedDist = (The.player.transform.position.z - Var.levelDistanceStart) / (float)Var.levelCompleteDistance;
+				float normalisedDist = (The.player.transform.position.z - Var.levelDistanceStart) / Var.levelCompleteDistance;
 
 				int gainAmount = Var.interstitialGain0to20;
 				if(normalisedDist < 0.2f)
@@ -219,7 +219,7 @@ public class GameOverScreen : MenuScreen {
 		if(Var.tutorialCompleted)
 		{
 
-			float dot = Mathf.Clamp01((The.player.transform.position.z - Var.levelDistanceStart) / (float)Var.levelCompleteDistance);
+			float dot = Mathf.Clamp01((The.player.transform.position.z - Var.levelDistanceStart) / Var.levelCompleteDistance);
 
 			//For win conditions we play a coin earning animation
 			if(!Var.adsEnabled || !showAd || Var.startingLevel < 3 || dot < 0.2f)

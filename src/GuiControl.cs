@@ -792,7 +792,7 @@ public class GuiControl : MonoBehaviour
 				bestPositionRect.gameObject.SetActive(true);
 			}
 
-			float prc = Mathf.Clamp01((float)(Var.bestTravelDistance - Var.levelDistanceStart) / (float)Var.levelCompleteDistance);
+			float prc = Mathf.Clamp01((float)(Var.bestTravelDistance - Var.levelDistanceStart) / Var.levelCompleteDistance);
 			float halfBarLength = distanceFillArea.rect.width * 0.5f;
 			bestPositionRect.anchoredPosition = new Vector2(Mathf.Lerp(-halfBarLength, halfBarLength, prc), bestPositionRect.anchoredPosition.y);
 		}

@@ -147,7 +147,7 @@ public class OfflineBonus : MonoBehaviour
             t += Time.unscaledDeltaTime * (1.0f / 0.925f);
 
             Var.totalScore = origScore + (goalPoints - origScore) * Mathf.Clamp01(t);
-            pointsGained.text = Rennotra.Math.Math.GetNumberWithSuffix((int)Mathf.Lerp((float)pointsToGain, 0, t), 1, false, Var.suffixSize);
+            pointsGained.text = Rennotra.Math.Math.GetNumberWithSuffix((int)Mathf.Lerp(pointsToGain, 0, t), 1, false, Var.suffixSize);
 
             The.gameUI.Refresh();
 

@@ -178,7 +178,7 @@ public class RewardScreen : MenuScreen
                     switch (currencyType)
                     {
                         case CurrencyType.Primary:
-                            double currentTotal = System.Math.Floor(Var.totalScore - (System.Int32)Var.scoreInRun) + reward;
+                            double currentTotal = System.Math.Floor(Var.totalScore - (int)Var.scoreInRun) + reward;
                             The.gameUI.primaryCurrencyText.text = Math.GetNumberWithSuffix(currentTotal, 2, false, Var.suffixSize, false, RoundingType.Down);
                             Var.totalScore += reward;
                             Var.SaveData();
@@ -211,7 +211,7 @@ public class RewardScreen : MenuScreen
 
                 if (Var.scoreInRun > 0)
                 {
-                    coinValueText.text = Math.GetNumberWithSuffix((double)Var.scoreInRun, 1, false, Var.suffixSize);
+                    coinValueText.text = Math.GetNumberWithSuffix(Var.scoreInRun, 1, false, Var.suffixSize);
                     coinValueText.gameObject.SetActive(true);
                     currencyIcons[0].sprite = The.gameUI.activeCoinSprite;
                 }
