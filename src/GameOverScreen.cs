@@ -219,10 +219,10 @@ public class GameOverScreen : MenuScreen {
 		if(Var.tutorialCompleted)
 		{
 
-			float dot = Mathf.Clamp01((The.player.transform.position.z - Var.levelDistanceStart) / Var.levelCompleteDistance);
+			float normalisedDist = Mathf.Clamp01((The.player.transform.position.z - Var.levelDistanceStart) / Var.levelCompleteDistance);
 
 			//For win conditions we play a coin earning animation
-			if(!Var.adsEnabled || !showAd || Var.startingLevel < 3 || dot < 0.2f)
+			if(!Var.adsEnabled || !showAd || Var.startingLevel < 3 || normalisedDist < 0.2f)
 				showBuyBoatButton = true;
 			anim.SetBool("Instant",showBuyBoatButton);
 		}
@@ -756,10 +756,10 @@ public class GameOverScreen : MenuScreen {
 	
 		while(t < 1)
 		{
-			var val = The.gameUI.CreateCurrencyParticle(cupCenter.position, totalScoreText.transform, CurrencyType.Primary);
-			val.pauseBeforeMovement = false;
-			val.targetSpeed = 3;
-			val.velocity = new Vector3(UnityEngine.Random.Range(1,6),-3,0);
+			var particle = The.gameUI.CreateCurrencyParticle(cupCenter.position, totalScoreText.transform, CurrencyType.Primary);
+			particle.pauseBeforeMovement = false;
+			particle.targetSpeed = 3;
+			particle.velocity = new Vector3(UnityEngine.Random.Range(1,6),-3,0);
 
 			t += Time.unscaledDeltaTime / 0.10f;
 			yield return new WaitForSecondsRealtime(0.05f);
