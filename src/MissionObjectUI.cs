@@ -49,7 +49,7 @@ public class MissionObjectUI : MonoBehaviour
 
     [HideInInspector]
     public int reward;
-    private int objectCount;
+    private int missionNumber;
 
     #endregion
 
@@ -62,7 +62,7 @@ public class MissionObjectUI : MonoBehaviour
 
         float p = (float)(challangeOldValue / challangeCompleteValue);
         SetDistanceSlider(p, distanceSlider);
-        objectCount = id;
+        missionNumber = id;
 
         //set the texts
         completionPercent.text = challangeOldValue.ToString("F0") + "/" + challangeCompleteValue.ToString("F0");
@@ -145,7 +145,7 @@ public class MissionObjectUI : MonoBehaviour
             Analytics.CustomEvent("mission_completed", new Dictionary<string, object>
             {
                 { "Set number", Var.missionsSeen },
-                { "Mission number", objectCount.ToString() },
+                { "Mission number", missionNumber.ToString() },
                 { "Mission objective", challenge.ToString() },
             });
 
@@ -186,17 +186,17 @@ public class MissionObjectUI : MonoBehaviour
 
     private void CheckAllComplete()
     {
-        bool a = true;
+        bool allComplete = true;
         foreach (MissionObjectUI mission in The.missionScreen.missions)
         {
             if (!mission.complete)
             {
-                a = false;
+                allComplete = false;
                 break;
             }
         }
 
-        if (a && !The.missionScreen.allCompleteEffect.activeSelf)
+        if (allComplete && !The.missionScreen.allCompleteEffect.activeSelf)
         {
             The.missionScreen.allCompleteEffect.SetActive(true);
             The.gameCamera.FinishlineEffects();
