@@ -109,18 +109,18 @@ public class OptionsMenu : MenuScreen
         The.gameUI.mainScreen.Open();
     }
 
-    void ToggleAnimator(Animator anim, bool t, bool trigger)
+    void ToggleAnimator(Animator anim, bool isOn, bool trigger)
     {
         if (trigger)
         {
-            if (t)
+            if (isOn)
                 anim.SetTrigger("On");
             else
                 anim.SetTrigger("Off");
         }
         else
         {
-            if (t)
+            if (isOn)
                 anim.Play("On");
             else
                 anim.Play("Off");

@@ -291,18 +291,18 @@ public class RewardScreen : MenuScreen
 
     void SetIcons()
     {
-        foreach (Image i in currencyIcons)
+        foreach (Image icon in currencyIcons)
         {
             switch (currencyType)
             {
                 case CurrencyType.Primary:
-                    i.sprite = The.gameUI.activeCoinSprite;
+                    icon.sprite = The.gameUI.activeCoinSprite;
                     break;
                 case CurrencyType.Secondary:
-                    i.sprite = The.gameUI.activeGemSprite;
+                    icon.sprite = The.gameUI.activeGemSprite;
                     break;
                 case CurrencyType.GasCan:
-                    i.sprite = The.gameUI.gasCanSprite;
+                    icon.sprite = The.gameUI.gasCanSprite;
                     break;
             }
         }
