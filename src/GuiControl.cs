@@ -219,7 +219,7 @@ public class GuiControl : MonoBehaviour
 
 	static Queue<ShipSkin> triableBoatShipSkins = new Queue<ShipSkin>();
 
-	static float lastTryBoatShipSkin = -1000f;
+	static float lastTryBoatPopupTime = -1000f;
 
 	void Awake()
 	{
@@ -414,7 +414,7 @@ public class GuiControl : MonoBehaviour
 					}
 					else if (HZIncentivizedAd.IsAvailable() || Application.isEditor)
 					{
-						if (lastTryBoatShipSkin + Var.tryBoatSpecialPopupDelay < Time.time
+						if (lastTryBoatPopupTime + Var.tryBoatSpecialPopupDelay < Time.time
 							&& Var.tempSelectedShip == null)
 						{
 							if (triableBoatShipSkins.Count == 0)
@@ -424,7 +424,7 @@ public class GuiControl : MonoBehaviour
 
 							if (triableBoatShipSkins.Count > 0)
 							{
-								lastTryBoatShipSkin = Time.time;
+								lastTryBoatPopupTime = Time.time;
 								Var.tryBoatSpecialPopupPerDay++;
 								ShipSkin skin = triableBoatShipSkins.Dequeue();
 
