@@ -132,7 +132,7 @@ public class RewardScreen : MenuScreen
                 else
                 {
                     //Toss a coin to decide if we get gas can, gems, or coins.
-					if (Var.BossRaceAvailable() && Var.availableFreeRaces < 3 && UnityEngine.Random.value * 100 < Var.gasCanChance)
+					if (Var.BossRaceAvailable() && Var.availableFreeRaces < Var.FREE_RACE_MAX && UnityEngine.Random.value * 100 < Var.gasCanChance)
 					{
 						currencyType = CurrencyType.GasCan;
 						reward = 1;
@@ -178,7 +178,7 @@ public class RewardScreen : MenuScreen
                     switch (currencyType)
                     {
                         case CurrencyType.Primary:
-                            double currentTotal = System.Math.Floor(Var.totalScore - (System.Int32)Var.scoreInRun) + reward;
+                            double currentTotal = System.Math.Floor(Var.totalScore - (int)Var.scoreInRun) + reward;
                             The.gameUI.primaryCurrencyText.text = Math.GetNumberWithSuffix(currentTotal, 2, false, Var.suffixSize, false, RoundingType.Down);
                             Var.totalScore += reward;
                             Var.SaveData();
@@ -211,7 +211,7 @@ public class RewardScreen : MenuScreen
 
                 if (Var.scoreInRun > 0)
                 {
-                    coinValueText.text = Math.GetNumberWithSuffix((double)Var.scoreInRun, 1, false, Var.suffixSize);
+                    coinValueText.text = Math.GetNumberWithSuffix(Var.scoreInRun, 1, false, Var.suffixSize);
                     coinValueText.gameObject.SetActive(true);
                     currencyIcons[0].sprite = The.gameUI.activeCoinSprite;
                 }
@@ -291,18 +291,18 @@ public class RewardScreen : MenuScreen
 
     void SetIcons()
     {
-        foreach (Image i in currencyIcons)
+        foreach (Image icon in currencyIcons)
         {
             switch (currencyType)
             {
                 case CurrencyType.Primary:
-                    i.sprite = The.gameUI.activeCoinSprite;
+                    icon.sprite = The.gameUI.activeCoinSprite;
                     break;
                 case CurrencyType.Secondary:
-                    i.sprite = The.gameUI.activeGemSprite;
+                    icon.sprite = The.gameUI.activeGemSprite;
                     break;
                 case CurrencyType.GasCan:
-                    i.sprite = The.gameUI.gasCanSprite;
+                    icon.sprite = The.gameUI.gasCanSprite;
                     break;
             }
         }
